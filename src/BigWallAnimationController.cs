@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class BigWallAnimationController : MonoBehaviour
+{
+	/// <summary>
+	/// Fires "breakWall" on this object's Animator, which must be attached.
+	/// </summary>
+	public void Break()
+	{
+		Animator component = GetComponent<Animator>();
+		component.SetTrigger("breakWall");
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Chapter2RunnerHelper : MonoBehaviour
+{
+	/// <summary>
+	/// Turns off player interception checks on a PullPushable here, if one exists.
+	/// </summary>
+	private void Start()
+	{
+		PullPushable component = GetComponent<PullPushable>();
+		if (component != null)
+		{
+			component.checkPlayerInterception = false;
+		}
+	}
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+
+public class CreditsHelper : MonoBehaviour
+{
+	private bool started;
+
+	private RectTransform rect;
+
+	public RectTransform creditsEnd;
+
+	public RectTransform musicEnd;
+
+	public RectTransform endPoint;
+
+	private Vector3 changeVec;
+
+	private bool changeStarted;
+
+	/// <summary>
+	/// Scroll speed multiplier: 1 normally, 5 while any key is held.
+	/// </summary>
+	private int keyDown = 1;
+
+	public float coeff = 30f;
+
+	public void Start()
+	{
+		rect = GetComponent<RectTransform>();
+		changeVec = new Vector3(0f, 0f, 0f);
+	}
+
+	public void Update()
+	{
+		if (!changeStarted && started)
+		{
+			if (Input.anyKey)
+			{
+				keyDown = 5;
+			}
+			else
+			{
+				keyDown = 1;
+			}
+			// E.g. coeff 30 at 60 fps moves 0.5 units per frame, 2.5 with a key held.
+			changeVec.y = TimeManager.DeltaTime * coeff * keyDown;
+			rect.position += changeVec;
+			if (musicEnd.position.y > endPoint.position.y)
+			{
+				AkSoundEngine.PostEvent("Stop_Chapter4Final", StaticSceneManager.instance.gameObject);
+			}
+			if (creditsEnd.position.y > endPoint.position.y)
+			{
+				// Set first so the scene change is requested only once.
+				changeStarted = true;
+				GameSceneManager.instance.ChangeScene(GameSceneManager.GameScene.EndGame);
+			}
+		}
+	}
+
+	public void StartCredits()
+	{
+		started = true;
+	}
+}

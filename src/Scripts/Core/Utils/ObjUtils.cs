@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Scripts.Core.Utils
+{
+	public static class ObjUtils
+	{
+		public static void ToForlder(this GameObject obj, string folder)
+		{
+			// Reuses the first object with this name, else creates it; local transform is kept.
+			GameObject gameObject = GameObject.Find(folder) ?? new GameObject(folder);
+			obj.transform.SetParent(gameObject.transform, worldPositionStays: false);
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
+public class TriggerEventHandler : MonoBehaviour
+{
+    /// <summary>
+    /// Parallel lists: index i of every list describes one entry; tags may be empty, otherwise it
+    /// has to match in length.
+    /// </summary>
+    public List<float> delays;
+    public List<GameObject> gameObjects;
+    public List<bool> disableAfterUse;
+    public List<UnityEvent> events;
+    public List<string> tags;
+
+
+    void OnTriggerEnter(Collider coll)
+    {
+        // Trigger colliders are ignored, so only solid colliders fire events.
+        if (coll.isTrigger)
+            return;
+            // Walks backwards so RemoveAt on a one-shot entry does not shift indices not yet
+            // visited.
+            for (int i = gameObjects.Count - 1; i >= 0; i--)
+        {
+                if (gameObjects[i] == coll.gameObject)
+            {
+                int j = i;
+                UnityEvent currentEvent = events[j];
+                        if (tags.Count == 0)
+                        {
+                            TimeManager.instance.StartTimer(delays[i], () => currentEvent.Invoke());
+                        }
+                    else
+                    {
+                        TimeManager.instance.StartTimer(delays[i], () => currentEvent.Invoke(), tags[i]);
+                    }
+                if (disableAfterUse[j])
+                {
+                    delays.RemoveAt(j);
+                    gameObjects.RemoveAt(j);
+                    disableAfterUse.RemoveAt(j);
+                    events.RemoveAt(j);
+                    if (tags.Count > 0)
+                    {
+                        tags.RemoveAt(j);
+                    }
+                }
+            }
+        }
+    }
+}
