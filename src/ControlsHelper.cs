@@ -11,7 +11,7 @@ public class ControlsHelper : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		if (GameSceneManager.instance.GetActiveInputDevice() == GameSceneManager.InputDevice.CONTROLLER)
+		if (GameSceneManager.instance.GetActiveInputDevice() == GameSceneManager.InputType.controller)
 		{
 			keyboard.SetActive(value: false);
 			controller.SetActive(value: true);

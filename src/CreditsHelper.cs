@@ -52,7 +52,7 @@ public class CreditsHelper : MonoBehaviour
 			{
 				// Set first so the scene change is requested only once.
 				changeStarted = true;
-				GameSceneManager.instance.ChangeScene(GameSceneManager.GameScene.EndGame);
+				GameSceneManager.instance.ChangeScene((int)GameSceneManager.GameScene.EndGame);
 			}
 		}
 	}

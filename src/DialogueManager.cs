@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 
 public class DialogueManager : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using ACE.Utilities;
 
 /* Main manager for active scene
  * 
@@ -62,6 +61,7 @@ public class GameSceneManager : MonoBehaviour {
 
     //The device the player is using to control
     public enum InputType { controller, keyboard};
+    public enum GameScene { EndGame = 6 };
     InputType inputType = InputType.keyboard;
 
     private bool applicationFocus = true;

@@ -33,6 +33,12 @@ public class StaticSceneManager : MonoBehaviour
         }
     }
 
+    private void Start()
+    {
+        SceneManager.sceneLoaded += SceneLoaded;
+        SceneManager.LoadSceneAsync(dynamicScene, LoadSceneMode.Additive);
+    }
+
     /// <summary>
     /// ar is a bit mask where bit i controls roomList[i]; for example, 5 means rooms 0 and 2.
     /// Because C# masks int shift counts, index 32 and up wrap to bit i-32. An unchanged mask
@@ -114,6 +120,7 @@ public class StaticSceneManager : MonoBehaviour
     private void SceneLoaded(Scene arg0, LoadSceneMode arg1)
     {
         SceneManager.sceneLoaded -= SceneLoaded;
+        SceneManager.SetActiveScene(SceneManager.GetSceneByBuildIndex(dynamicScene));
         staticCamera.enabled = false;
         loadingPanel.StartFadeOut(0.5f);
         loadingSprite.SetActive(false);

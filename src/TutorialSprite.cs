@@ -21,7 +21,7 @@ public class TutorialSprite : MonoBehaviour
         // the next change.
         if (anim.isActiveAndEnabled)
         {
-            if (type == GameSceneManager.InputType.CONTROLLER)
+            if (type == GameSceneManager.InputType.controller)
             {
                 anim.SetBool("Controller", true);
             }

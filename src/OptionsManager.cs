@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The options menu's choices. Vsync and texture quality are applied to QualitySettings when
+/// changed, the subtitle language is handed to LanguageManager. Labels come from LanguageManager.
+/// </summary>
+public class OptionsManager : MonoBehaviour
+{
+    public static OptionsManager instance = null;
+
+    // 0 turns subtitles off.
+    public int selectedSubtitle = 1;
+    // 0 shows the spiders.
+    public int selectedArachno;
+
+    private int selectedVsync;
+    private int selectedTexture;
+    // In DialogueManager's order; LanguageManager also starts in English.
+    private int selectedSubtitleLanguage;
+    private List<string> subtitleLanguages = new List<string> { "English", "Türkçe", "Deutsch", "Français", "Italiano", "Español", "Português", "Русский", "中文", "日本語" };
+
+    private int startVsync;
+    private int startTexture;
+    private int startSubtitleLanguage;
+
+    private void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+        }
+        else if (instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        DontDestroyOnLoad(gameObject);
+        // Vsync index is the vSyncCount (off, every frame); texture index is the mipmap limit
+        // (full, half, quarter resolution).
+        selectedVsync = startVsync = QualitySettings.vSyncCount;
+        selectedTexture = startTexture = QualitySettings.masterTextureLimit;
+        startSubtitleLanguage = selectedSubtitleLanguage;
+    }
+
+    public List<string> GetVsyncString()
+    {
+        return new List<string> { LanguageManager.instance.GetLocalizedText("options.vsync0"), LanguageManager.instance.GetLocalizedText("options.vsync1") };
+    }
+
+    public int GetSelectedVsync()
+    {
+        return selectedVsync;
+    }
+
+    public void ChangeVsyncQuality(int value)
+    {
+        selectedVsync = value;
+        QualitySettings.vSyncCount = value;
+    }
+
+    public List<string> GetTextureString()
+    {
+        return new List<string> { LanguageManager.instance.GetLocalizedText("options.texture0"), LanguageManager.instance.GetLocalizedText("options.texture1"), LanguageManager.instance.GetLocalizedText("options.texture2") };
+    }
+
+    public int GetSelectedTexture()
+    {
+        return selectedTexture;
+    }
+
+    public void ChangeTextureQuality(int value)
+    {
+        selectedTexture = value;
+        QualitySettings.masterTextureLimit = value;
+    }
+
+    public List<string> GetSubtitleLanguageString()
+    {
+        return subtitleLanguages;
+    }
+
+    public int GetSelectedSubtitleLanguage()
+    {
+        return selectedSubtitleLanguage;
+    }
+
+    public void ChangeSubtitleLanguage(int value)
+    {
+        selectedSubtitleLanguage = value;
+        LanguageManager.instance.ChangeLanguage(value);
+    }
+
+    public int GetSelectedSubtitle()
+    {
+        return selectedSubtitle;
+    }
+
+    public int GetSelectedArachno()
+    {
+        return selectedArachno;
+    }
+
+    /// <summary>
+    /// Puts every option back as it was when the game started.
+    /// </summary>
+    public void RevertChanges()
+    {
+        ChangeVsyncQuality(startVsync);
+        ChangeTextureQuality(startTexture);
+        ChangeSubtitleLanguage(startSubtitleLanguage);
+    }
+}
