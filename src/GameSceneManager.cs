@@ -122,7 +122,7 @@ public class GameSceneManager : MonoBehaviour {
             {
                 // A checkpoint from another scene is ignored, and the scene starts from the
                 // defaults set in the inspector.
-                if (cpData.currentScene == SceneManager.GetActiveScene().buildIndex)
+                if (cpData.currentScene == gameObject.scene.buildIndex)
                 {
                     // && binds tighter than ||, so the condition reads as (steam && same user) ||
                     // no steam. Without Steam, any user's checkpoint is accepted.

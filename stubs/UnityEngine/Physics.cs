@@ -35,12 +35,17 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 c, h;
+                Vector3 c, h, s = transform.lossyScale;
                 Shape(out c, out h);
-                Quaternion r = this is CharacterController ? Quaternion.identity : transform.rotation;
-                Vector3 s = transform.lossyScale;
-                h = Vector3.Scale(h, s);
-                return new Bounds { center = transform.position + r * Vector3.Scale(c, s), extents = Physics.Extents(h, r) };
+                c = Vector3.Scale(c, s);
+                h = Physics.Abs(Vector3.Scale(h, s));
+                Quaternion r = transform.rotation;
+                if (!(this is CharacterController) && r != Quaternion.identity)
+                {
+                    c = r * c;
+                    h = Physics.Extents(h, r);
+                }
+                return new Bounds { center = transform.position + c, extents = h };
             }
         }
 
@@ -121,14 +126,15 @@ namespace UnityEngine
         static Dictionary<long, Collider[]> triggers = new Dictionary<long, Collider[]>();
         static HashSet<long> contacts = new HashSet<long>();
 
-        internal class Shape { public Collider c; public Bounds b; public Rigidbody body; }
+        // carrier: on a body or a character controller, so it can meet triggers.
+        internal class Shape { public Collider c; public Bounds b; public Rigidbody body; public bool carrier; }
 
         internal static Vector3 Extents(Vector3 h, Quaternion r)
         {
             return Abs(r * new Vector3(h.x, 0, 0)) + Abs(r * new Vector3(0, h.y, 0)) + Abs(r * new Vector3(0, 0, h.z));
         }
 
-        static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
+        internal static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
 
         /// <summary>The layer matrix: ProjectSettings/DynamicsManager.txt lists the pairs that do not collide.</summary>
         internal static bool Collide(int a, int b)
@@ -154,7 +160,7 @@ namespace UnityEngine
 
         internal static List<Shape> Snapshot()
         {
-            return Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => new Shape { c = c, b = c.bounds, body = c.body }).ToList();
+            return Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => new Shape { c = c, b = c.bounds, body = c.body, carrier = c.body != null || c is CharacterController }).ToList();
         }
 
         /// <summary>How far movers may go along axis a (d asked), against solid others of colliding layers.
@@ -176,19 +182,16 @@ namespace UnityEngine
             return best;
         }
 
-        static bool Across(Bounds m, Bounds o, int k) { return m.max[k] - o.min[k] > 1e-4f && o.max[k] - m.min[k] > 1e-4f; }
+        static bool Across(Bounds m, Bounds o, int k) { return Math.Abs(m.center[k] - o.center[k]) < m.extents[k] + o.extents[k] - 1e-4f; }
 
         // Largest gap between two boxes over the axes (negative: overlapping), and its axis.
         static float Gap(Bounds p, Bounds q, out int axis)
         {
-            float g = float.NegativeInfinity;
-            axis = 0;
-            for (int k = 0; k < 3; k++)
-            {
-                float s = Math.Max(p.min[k] - q.max[k], q.min[k] - p.max[k]);
-                if (s > g) { g = s; axis = k; }
-            }
-            return g;
+            float x = Math.Abs(p.center.x - q.center.x) - p.extents.x - q.extents.x;
+            float y = Math.Abs(p.center.y - q.center.y) - p.extents.y - q.extents.y;
+            float z = Math.Abs(p.center.z - q.center.z) - p.extents.z - q.extents.z;
+            axis = x >= y && x >= z ? 0 : y >= z ? 1 : 2;
+            return Math.Max(x, Math.Max(y, z));
         }
 
         /// <summary>One physics step, run by EngineLoop after FixedUpdate: rigidbodies fall and move, then messages.</summary>
@@ -217,21 +220,24 @@ namespace UnityEngine
             Messages(world);
         }
 
-        // Triggers: a trigger and another collider, one of them with a body, both touching. A pair that has
+        // Triggers: a trigger and another collider, one of them a carrier, both touching. A pair that has
         // entered stays until it parts or a side is disabled, whatever the layers become meanwhile.
         // Collisions: two solid colliders touching, one on a moving body; normals point from the other one.
+        // A character controller keeps its skin, so only an overlap counts with it.
         static void Messages(List<Shape> world)
         {
             Dictionary<long, Collider[]> trig = new Dictionary<long, Collider[]>();
-            HashSet<long> touching = new HashSet<long>();
-            List<KeyValuePair<long, Shape[]>> hits = new List<KeyValuePair<long, Shape[]>>();
+            List<Tuple<long, Collider, Collider, Vector3>> hits = new List<Tuple<long, Collider, Collider, Vector3>>();
             for (int i = 0; i < world.Count; i++)
             {
-                for (int j = i + 1; j < world.Count; j++)
+                Shape p = world[i];
+                if (!p.carrier) continue;
+                for (int j = 0; j < world.Count; j++)
                 {
-                    Shape p = world[i], q = world[j];
+                    Shape q = world[j];
+                    if (j == i || (q.carrier && j < i)) continue;
                     bool isTrigger = p.c.isTrigger || q.c.isTrigger;
-                    if (isTrigger ? p.body == null && q.body == null && !(p.c is CharacterController) && !(q.c is CharacterController) : !Moving(p) && !Moving(q)) continue;
+                    if (!isTrigger && !Moving(p) && !Moving(q)) continue;
                     if (p.c.gameObject == q.c.gameObject || (p.body != null && p.body == q.body)) continue;
                     int axis;
                     float gap = Gap(p.b, q.b, out axis);
@@ -241,10 +247,11 @@ namespace UnityEngine
                     {
                         if (gap <= Skin + 1e-3f && (layers || triggers.ContainsKey(key))) trig[key] = new[] { p.c, q.c };
                     }
-                    else if (layers && gap <= Touch)
+                    else if (layers && gap <= (p.c is CharacterController || q.c is CharacterController ? 0 : Touch))
                     {
-                        touching.Add(key);
-                        hits.Add(new KeyValuePair<long, Shape[]>(key, new[] { p, q }));
+                        Vector3 n = Vector3.zero;
+                        n[axis] = p.b.center[axis] >= q.b.center[axis] ? 1 : -1;
+                        hits.Add(Tuple.Create(key, p.c, q.c, n));
                     }
                 }
             }
@@ -261,18 +268,13 @@ namespace UnityEngine
                 Send(t.Value[1], "OnTriggerExit", t.Value[0]);
             }
             triggers = trig;
-            foreach (KeyValuePair<long, Shape[]> h in hits)
+            foreach (Tuple<long, Collider, Collider, Vector3> h in hits)
             {
-                Shape p = h.Value[0], q = h.Value[1];
-                int axis;
-                Gap(p.b, q.b, out axis);
-                Vector3 n = Vector3.zero;
-                n[axis] = p.b.center[axis] >= q.b.center[axis] ? 1 : -1;
-                string msg = contacts.Contains(h.Key) ? "OnCollisionStay" : "OnCollisionEnter";
-                Send(p.c, msg, new Collision { contacts = new[] { new ContactPoint { normal = n } } });
-                Send(q.c, msg, new Collision { contacts = new[] { new ContactPoint { normal = -n } } });
+                string msg = contacts.Contains(h.Item1) ? "OnCollisionStay" : "OnCollisionEnter";
+                Send(h.Item2, msg, new Collision { contacts = new[] { new ContactPoint { normal = h.Item4 } } });
+                Send(h.Item3, msg, new Collision { contacts = new[] { new ContactPoint { normal = -h.Item4 } } });
             }
-            contacts = touching;
+            contacts = new HashSet<long>(hits.Select(h => h.Item1));
         }
 
         static bool Moving(Shape s) { return s.body != null && !s.body.isKinematic; }
