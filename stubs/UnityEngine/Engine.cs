@@ -100,9 +100,9 @@ namespace UnityEngine
             return Blocked ? 0f : best;
         }
         public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-        public static bool GetButton(string name) { return !Blocked && Entries(name).Any(a => held.Contains(a.positive)); }
-        public static bool GetButtonDown(string name) { return !Blocked && Entries(name).Any(a => down.Contains(a.positive)); }
-        public static bool GetButtonUp(string name) { return !Blocked && Entries(name).Any(a => up.Contains(a.positive)); }
+        public static bool GetButton(string name) { return !Blocked && Entries(name).Any(a => held.Contains(a.positive) || held.Contains(a.negative)); }
+        public static bool GetButtonDown(string name) { return !Blocked && Entries(name).Any(a => down.Contains(a.positive) || down.Contains(a.negative)); }
+        public static bool GetButtonUp(string name) { return !Blocked && Entries(name).Any(a => up.Contains(a.positive) || up.Contains(a.negative)); }
         public static bool GetKey(KeyCode k) { return !Blocked && held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return !Blocked && down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return !Blocked && up.Contains(k); }
