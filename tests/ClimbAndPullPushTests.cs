@@ -1,0 +1,184 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ClimbAndPullPushTests
+{
+    static void Rope(float x)
+    {
+        Scenes.Box("Rope", null, x, 3.5f, 0.2f, 6, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<Climbable>();
+    }
+
+    // A pushable block as the inspector sets one up: a body and its four corner points.
+    static PullPushableStone Block(string name, float x, float y)
+    {
+        PullPushableStone b = Scenes.Box(name, null, x, y, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<PullPushableStone>();
+        b.tag = TagHelper.PullPush1;
+        b.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
+        b._rightTopPoint = Corner(b, 0.5f, 0.5f);
+        b._rightBottomPoint = Corner(b, 0.5f, -0.5f);
+        b._leftTopPoint = Corner(b, -0.5f, 0.5f);
+        b._leftBottomPoint = Corner(b, -0.5f, -0.5f);
+        return b;
+    }
+
+    static Transform Corner(Component b, float x, float y)
+    {
+        Transform t = Scenes.Obj("Corner", b.transform, LayerHelper.DynamicEnvironment).transform;
+        t.localPosition = new Vector3(x, y, 0);
+        return t;
+    }
+
+    [Fact]
+    public void ClimbsARopeUpAndDownAndLetsGo()
+    {
+        PlayerControllerv1 p = Lab.NewGame();
+        EngineLoop.Build(() => Rope(-2));
+        Assert.True(Lab.HoldUntil(KeyCode.LeftArrow, () => p.ClimbTarget != null, 1));
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.2f);
+        Assert.True(p.IsOnClimbIdle());
+        Assert.Equal(-2 - 0.385f, p.transform.position.x, 3);
+        float y = p.transform.position.y;
+        Input.PressKey(KeyCode.UpArrow);
+        Play.For(0.1f);
+        Assert.True(p.IsOnClimbUp());
+        Play.For(0.2f);
+        Input.ReleaseKey(KeyCode.UpArrow);
+        Play.For(0.1f);
+        Assert.True(p.IsOnClimbIdle());
+        Assert.True(p.transform.position.y > y + 1);
+        y = p.transform.position.y;
+        Input.PressKey(KeyCode.DownArrow);
+        Play.For(0.1f);
+        Assert.True(p.IsOnClimbDown());
+        Assert.True(Lab.Posted("RopeSlideStart"));
+        Input.ReleaseKey(KeyCode.DownArrow);
+        Play.For(0.2f);
+        Assert.True(p.IsOnClimbIdle());
+        Assert.True(p.transform.position.y < y);
+        Assert.Equal("PostEvent RopeSlideEnd on Player", AkSoundEngine.log.Last(l => l.StartsWith("PostEvent")));
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Play.For(0.05f);
+        Assert.True(p.IsFalling());
+        Assert.True(Play.Until(p.IsOnGroundState, 2));
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    // The grab needs room for the body beside the rope, and the rope ends where its trigger ends.
+    [Fact]
+    public void ClimbNeedsRoomAndEndsAtTheRopesTop()
+    {
+        PlayerControllerv1 p = Lab.NewGame();
+        EngineLoop.Build(() =>
+        {
+            Rope(-2);
+            Lab.Solid("Pillar", -2.6f, 1, 0.6f, 2);
+            Rope(3);
+        });
+        Assert.True(Lab.HoldUntil(KeyCode.LeftArrow, () => p.ClimbTarget != null, 1));
+        Lab.Hold(KeyCode.LeftControl, 0.3f);
+        Assert.False(p.IsOnClimb());
+
+        Assert.True(Lab.HoldUntil(KeyCode.RightArrow, () => p.ClimbTarget != null && p.transform.position.x > 0, 1));
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.1f);
+        Assert.True(p.IsOnClimbIdle());
+        Assert.True(Lab.HoldUntil(KeyCode.UpArrow, () => !p.IsOnClimb(), 3));
+        Assert.Null(p.ClimbTarget);
+        Assert.True(p.IsFalling());
+        Assert.True(p.transform.position.y > 6);
+        Input.ReleaseKey(KeyCode.LeftControl);
+    }
+
+    static PlayerControllerv1 GrabFrom(float side, string stone = "Stone")
+    {
+        PlayerControllerv1 p = Lab.Body;
+        Lab.Put(Lab.X(stone) + side);
+        Assert.True(Lab.HoldUntil(side < 0 ? KeyCode.RightArrow : KeyCode.LeftArrow, p.IsOnBump, 2));
+        Play.For(0.3f);
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.2f);
+        Assert.True(p.IsOnPullPushIdle());
+        return p;
+    }
+
+    [Fact]
+    public void PushesAndPullsTheStone()
+    {
+        Lab.NewGame();
+        Transform stone = GameObject.Find("Stone").transform, room = stone.parent;
+        PlayerControllerv1 p = GrabFrom(-2.5f);
+        Assert.Equal(p.transform, stone.parent);
+        Assert.Equal(LayerMask.NameToLayer(LayerHelper.DynamicEnvironment2), stone.gameObject.layer);
+        float gap = stone.position.x - p.transform.position.x, x = stone.position.x;
+
+        Input.PressKey(KeyCode.RightArrow);
+        Play.For(0.1f);
+        Assert.True(p.IsOnPush());
+        Play.For(0.4f);
+        Input.ReleaseKey(KeyCode.RightArrow);
+        Assert.True(stone.position.x > x + 0.7f);
+        Assert.Equal(gap, stone.position.x - p.transform.position.x, 2);
+        x = stone.position.x;
+
+        Input.PressKey(KeyCode.LeftArrow);
+        Play.For(0.1f);
+        Assert.True(p.IsOnPull());
+        Play.For(0.4f);
+        Input.ReleaseKey(KeyCode.LeftArrow);
+        Assert.True(stone.position.x < x - 0.7f);
+        Assert.True(p.GetVelocity().x >= -p.MoveValues.PullPushSpeed);
+
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Play.For(0.1f);
+        Assert.True(p.IsOnGroundState());
+        Assert.Equal(room, stone.parent);
+        Assert.Equal(LayerMask.NameToLayer(LayerHelper.DynamicEnvironment), stone.gameObject.layer);
+        Assert.True(Lab.Posted("PullPushStartStone"));
+        Assert.Equal("PostEvent PullPushEndStone on Player", AkSoundEngine.log.Last(l => l.StartsWith("PostEvent")));
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    // A push into the shut door stops at it; a block carrying another does not move at all.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void BlockedPushLocksTheMove(bool stacked)
+    {
+        Lab.NewGame();
+        Transform stone = GameObject.Find("Stone").transform;
+        if (stacked) EngineLoop.Build(() => Block("Top", stone.position.x, stone.position.y + 1.05f));
+        Play.For(0.3f);
+        PlayerControllerv1 p = GrabFrom(2.5f);
+        float x = stone.position.x;
+        Assert.True(Lab.HoldUntil(KeyCode.LeftArrow, p.IsPullPushMovementLocked, 5));
+        Assert.Equal("PostEvent PullPushEndStone on Player", AkSoundEngine.log.Last(l => l.StartsWith("PostEvent")));
+        Play.For(0.2f);
+        float door = GameObject.Find("Door").GetComponent<Collider>().bounds.max.x;
+        if (stacked) Assert.Equal(x, stone.position.x, 2);
+        else Assert.InRange(stone.position.x - 0.5f - door, 0, 0.3f);
+        if (stacked) Assert.True(GameObject.Find("Top").GetComponent<Rigidbody>().isKinematic);
+        Input.ReleaseKey(KeyCode.LeftControl);
+    }
+
+    // Pulling needs ground behind the body: at an edge the pull is refused once, and nothing moves.
+    [Fact]
+    public void PullTowardAnEdgeIsRefused()
+    {
+        Lab.NewGame();
+        EngineLoop.Build(() =>
+        {
+            Lab.Solid("Shelf", 100.8f, -0.5f, 1.6f, 1);
+            Block("Crate", 100.9f, 0.5f);
+        });
+        Play.For(0.3f);
+        PlayerControllerv1 p = GrabFrom(-0.8f, "Crate");
+        float x = p.transform.position.x;
+        Lab.Hold(KeyCode.LeftArrow, 0.5f);
+        Assert.True(p.IsOnPullPushIdle());
+        Assert.InRange(x - p.transform.position.x, 0, 0.1f);
+        Assert.True(p.GetComponentInChildren<Animator>().GetBool("interactFail"));
+        Input.ReleaseKey(KeyCode.LeftControl);
+    }
+}
