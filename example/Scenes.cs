@@ -54,7 +54,7 @@ public static class Scenes
         GameObject go = Obj(name, parent, "UI");
         go.AddComponent<Image>();
         Button b = go.AddComponent<Button>();
-        b.onClick.AddListener(click);
+        if (click != null) b.onClick.AddListener(click);
         return b;
     }
 
@@ -65,6 +65,15 @@ public static class Scenes
         go.AddComponent<Dropdown>().onValueChanged.AddListener(v => go.SendMessage("ValueChanged"));
         go.AddComponent(changer);
         return go;
+    }
+
+    // A dropdown wired in the inspector straight to an option of OptionsManager.
+    static Dropdown Choice(string name, Transform parent, UnityAction<int> change, params string[] labels)
+    {
+        Dropdown drop = Obj(name, parent, "UI").AddComponent<Dropdown>();
+        drop.AddOptions(new List<string>(labels));
+        drop.onValueChanged.AddListener(change);
+        return drop;
     }
 
     // Hides one panel, shows another and gives focus to its default item.
@@ -127,7 +136,7 @@ public static class Scenes
         Button("Continue", menu.transform, game.ContinueGame);
         select.mainMenuDefault = Button("New Game", menu.transform, game.NewGame).gameObject;
         SelectSceneButton chapterSelect = Button("Chapter Select", menu.transform, Show(menu, chapters, select.OnSceneSelection)).gameObject.AddComponent<SelectSceneButton>();
-        Button("Options", menu.transform, Show(menu, options, select.OnOptions));
+        Button optionsButton = Button("Options", menu.transform, null);
         Button("Extras", menu.transform, Show(menu, extras, select.OnExtras));
         Button("Quit", menu.transform, game.ExitGame);
 
@@ -137,6 +146,14 @@ public static class Scenes
         select.optionsDefault = Dropdown("Vsync", options.transform, typeof(VsyncChanger));
         Dropdown("Texture Quality", options.transform, typeof(TextureChanger));
         Dropdown("Subtitle Language", options.transform, typeof(SubtitleLanguageChanger));
+        Dropdown subtitles = Choice("Subtitles", options.transform, v => OptionsManager.instance.ChangeSubtitle(v), "Off", "On");
+        Dropdown spiders = Choice("Spiders", options.transform, v => OptionsManager.instance.ChangeArachno(v), "Shown", "Hidden");
+        optionsButton.onClick.AddListener(Show(menu, options, () =>
+        {
+            subtitles.value = OptionsManager.instance.GetSelectedSubtitle();
+            spiders.value = OptionsManager.instance.GetSelectedArachno();
+            select.OnOptions();
+        }));
         Button("Apply", options.transform, Show(options, menu, select.OnMainMenu));
         Button("Back", options.transform, Show(options, menu, () => { OptionsManager.instance.RevertChanges(); select.OnMainMenu(); }));
 

@@ -23,6 +23,8 @@ public class OptionsManager : MonoBehaviour
     private int startVsync;
     private int startTexture;
     private int startSubtitleLanguage;
+    private int startSubtitle;
+    private int startArachno;
 
     private void Awake()
     {
@@ -42,6 +44,8 @@ public class OptionsManager : MonoBehaviour
         selectedVsync = startVsync = QualitySettings.vSyncCount;
         selectedTexture = startTexture = QualitySettings.masterTextureLimit;
         startSubtitleLanguage = selectedSubtitleLanguage;
+        startSubtitle = selectedSubtitle;
+        startArachno = selectedArachno;
     }
 
     public List<string> GetVsyncString()
@@ -97,9 +101,19 @@ public class OptionsManager : MonoBehaviour
         return selectedSubtitle;
     }
 
+    public void ChangeSubtitle(int value)
+    {
+        selectedSubtitle = value;
+    }
+
     public int GetSelectedArachno()
     {
         return selectedArachno;
+    }
+
+    public void ChangeArachno(int value)
+    {
+        selectedArachno = value;
     }
 
     /// <summary>
@@ -110,5 +124,7 @@ public class OptionsManager : MonoBehaviour
         ChangeVsyncQuality(startVsync);
         ChangeTextureQuality(startTexture);
         ChangeSubtitleLanguage(startSubtitleLanguage);
+        ChangeSubtitle(startSubtitle);
+        ChangeArachno(startArachno);
     }
 }

@@ -1,5 +1,7 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class DialogueTests
@@ -40,8 +42,12 @@ public class DialogueTests
     public void WithSubtitlesOffOnlyTheVoicePlays()
     {
         Play.Fresh();
+        SceneManager.LoadScene(0);
+        Play.Until(() => GameObject.Find("Options") != null);
+        Play.Click("Options");
+        GameObject.Find("Subtitles").GetComponent<Dropdown>().value = 0;
+        Play.Click("Apply");
         Play.NewGame();
-        OptionsManager.instance.selectedSubtitle = 0;
         IntoFirstDialogue();
         Play.For(0.5f);
         Assert.Equal(1, Posted("PostEvent Play_c1d0 on Player"));

@@ -73,8 +73,9 @@ public class OptionsTests : IDisposable
     {
         Play.Fresh();
         SceneManager.LoadScene(0);
-        Play.For(0.1f);
-        OptionsManager.instance.selectedArachno = arachno;
+        Play.Until(() => GameObject.Find("Options") != null);
+        Play.Click("Options");
+        GameObject.Find("Spiders").GetComponent<Dropdown>().value = arachno;
         GameObject spider = null;
         EngineLoop.Build(() => spider = Scenes.Obj("Spider"));
         spider.AddComponent<SpiderHelper>();
