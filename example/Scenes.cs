@@ -444,11 +444,13 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A barricade prefab: its solid collider first, then its model, then its dust particles.
+    /// A barricade prefab: its solid collider first, then its model, then its dust particles. Its
+    /// kinematic body lets a door's trigger meet it.
     /// </summary>
     public static GameObject Barricade(string name, float size)
     {
         GameObject go = Obj(name, null, LayerHelper.DynamicEnvironment, TagHelper.Barricade);
+        go.AddComponent<Rigidbody>().isKinematic = true;
         Barricade barricade = go.AddComponent<Barricade>();
         barricade.size = size;
         barricade.EventDelays = new List<float>();

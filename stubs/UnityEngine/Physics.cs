@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: 3D physics on axis-aligned boxes (colliders, character controller,
-// rigidbodies, queries, trigger and collision messages, the layer collision matrix).
+// Stand-in for the Unity engine: 3D physics on axis-aligned boxes, and box colliders turned about z as
+// oriented boxes (colliders, character controller, rigidbodies, queries, trigger and collision messages,
+// the layer collision matrix).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +23,8 @@ namespace UnityEngine
 
     public class Collision { public ContactPoint[] contacts; }
 
-    /// <summary>Every shape is its world axis-aligned box: rotation only turns that box.</summary>
+    /// <summary>Every shape is its world axis-aligned box: rotation only turns that box. Queries and
+    /// character controllers meet a box collider turned about z only as that oriented box (Physics.Frame).</summary>
     public class Collider : Component
     {
         public bool enabled = true;
@@ -35,18 +37,20 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 c, h, s = transform.lossyScale;
-                Shape(out c, out h);
-                c = Vector3.Scale(c, s);
-                h = Physics.Abs(Vector3.Scale(h, s));
-                Quaternion r = transform.rotation;
-                if (!(this is CharacterController) && r != Quaternion.identity)
-                {
-                    c = r * c;
-                    h = Physics.Extents(h, r);
-                }
-                return new Bounds { center = transform.position + c, extents = h };
+                Quaternion r;
+                Bounds b = Box(out r);
+                b.extents = Physics.Extents(b.extents, r);
+                return b;
             }
+        }
+
+        // The world box before it is turned by r about its centre (no turn for a character controller).
+        internal Bounds Box(out Quaternion r)
+        {
+            Vector3 c, h, s = transform.lossyScale;
+            Shape(out c, out h);
+            r = this is CharacterController || transform.rotation == Quaternion.identity ? Quaternion.identity : transform.rotation;
+            return new Bounds { center = transform.position + r * Vector3.Scale(c, s), extents = Physics.Abs(Vector3.Scale(h, s)) };
         }
 
         internal Rigidbody body { get { return GetComponentInParent<Rigidbody>(); } }
@@ -82,23 +86,38 @@ namespace UnityEngine
             half = new Vector3(radius, Math.Max(height / 2, radius), radius);
         }
 
-        /// <summary>Moves axis by axis (x, y, z), stopping Physics.Skin short of solid colliders.</summary>
+        /// <summary>Moves axis by axis (x, y, z), stopping Physics.Skin short of solid colliders. Solid boxes
+        /// turned about z push it out (Physics.Out) after each step no longer than its radius, so it slides along them.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             CollisionFlags flags = CollisionFlags.None;
             if (!enabled || !gameObject.activeInHierarchy) return flags;
             List<Physics.Shape> world = Physics.Snapshot();
             List<Physics.Shape> me = world.Where(s => s.c == this).ToList();
-            List<Physics.Shape> others = world.Where(s => !s.c.transform.IsChildOf(transform)).ToList();
-            for (int a = 0; a < 3; a++)
+            List<Physics.Shape> others = world.Where(s => !s.c.transform.IsChildOf(transform) && !Physics.Turned(s.c)).ToList();
+            List<Collider> turned = world.Select(s => s.c).Where(c => Physics.Turned(c) && !c.isTrigger && !c.transform.IsChildOf(transform) && Physics.Collide(gameObject.layer, c.gameObject.layer)).ToList();
+            int steps = turned.Count == 0 ? 1 : 1 + (int)(motion.magnitude / radius);
+            for (int i = 0; i < steps; i++)
             {
-                if (motion[a] == 0) continue;
-                float d = Physics.Sweep(me, others, a, motion[a]);
-                if (d != motion[a]) flags |= a != 1 ? CollisionFlags.Sides : motion[a] > 0 ? CollisionFlags.Above : CollisionFlags.Below;
-                Vector3 step = Vector3.zero;
-                step[a] = d;
-                transform.position += step;
-                foreach (Physics.Shape s in me) s.b.center += step;
+                for (int a = 0; a < 3; a++)
+                {
+                    float m = motion[a] / steps;
+                    if (m == 0) continue;
+                    float d = Physics.Sweep(me, others, a, m);
+                    if (d != m) flags |= a != 1 ? CollisionFlags.Sides : m > 0 ? CollisionFlags.Above : CollisionFlags.Below;
+                    Vector3 step = Vector3.zero;
+                    step[a] = d;
+                    transform.position += step;
+                    foreach (Physics.Shape s in me) s.b.center += step;
+                }
+                foreach (Collider c in turned)
+                {
+                    Vector3 push = Physics.Out(bounds, c);
+                    if (push == Vector3.zero) continue;
+                    flags |= push.y > 0 ? CollisionFlags.Below : push.y < 0 ? CollisionFlags.Above : CollisionFlags.Sides;
+                    transform.position += push;
+                    foreach (Physics.Shape s in me) s.b.center += push;
+                }
             }
             return flags;
         }
@@ -180,6 +199,49 @@ namespace UnityEngine
                 }
             }
             return best;
+        }
+
+        // A box collider turned about z only is an oriented box: its box b, turned by r about b's centre.
+        // Any other collider is its world box, with no turn.
+        internal static Bounds Frame(Collider c, out Quaternion r)
+        {
+            Bounds b = c.Box(out r);
+            if (c is BoxCollider && r.x == 0 && r.y == 0) return b;
+            r = Quaternion.identity;
+            return c.bounds;
+        }
+
+        internal static bool Turned(Collider c)
+        {
+            Quaternion r;
+            Frame(c, out r);
+            return r != Quaternion.identity;
+        }
+
+        // A world point in the frame of box b turned by r; back: from that frame to the world.
+        static Vector3 Turn(Vector3 p, Bounds b, Quaternion r, bool back = false)
+        {
+            return r == Quaternion.identity ? p : b.center + (back ? r : Quaternion.Inverse(r)) * (p - b.center);
+        }
+
+        /// <summary>How far a character controller's box, taken as its capsule (the upright segment grown by its
+        /// radius), must move to keep Skin off box c turned about z: away from the box's nearest point, or out
+        /// by the nearest side face when the segment is inside the box.</summary>
+        internal static Vector3 Out(Bounds me, Collider c)
+        {
+            Quaternion t;
+            Bounds b = Frame(c, out t);
+            float r = me.extents.x;
+            Vector3 h = new Vector3(0, me.extents.y - r, 0);
+            Vector3 p = Nearest(Turn(me.center + h, b, t), Turn(me.center - h, b, t), b), n = p - b.ClosestPoint(p);
+            float g = n.magnitude;
+            if (g == 0)
+            {
+                int k = b.extents.x - Math.Abs(p.x - b.center.x) < b.extents.y - Math.Abs(p.y - b.center.y) ? 0 : 1;
+                n[k] = p[k] - b.center[k];
+                g = Math.Abs(p[k] - b.center[k]) - b.extents[k];
+            }
+            return g >= r + Skin ? Vector3.zero : t * (n.normalized * (r + Skin - g));
         }
 
         static bool Across(Bounds m, Bounds o, int k) { return Math.Abs(m.center[k] - o.center[k]) < m.extents[k] + o.extents[k] - 1e-4f; }
@@ -295,8 +357,8 @@ namespace UnityEngine
 
         static float Dist(Vector3 p, Bounds b) { return (p - b.ClosestPoint(p)).magnitude; }
 
-        // Distance from segment a-b to a box: it is convex along the segment, so a ternary search finds it.
-        static float Dist(Vector3 a, Vector3 b, Bounds box)
+        // The point of segment a-b nearest a box: the distance is convex along the segment, so a ternary search finds it.
+        static Vector3 Nearest(Vector3 a, Vector3 b, Bounds box)
         {
             float lo = 0, hi = 1;
             for (int i = 0; i < 40; i++)
@@ -305,7 +367,7 @@ namespace UnityEngine
                 if (Dist(Vector3.LerpUnclamped(a, b, m1), box) < Dist(Vector3.LerpUnclamped(a, b, m2), box)) hi = m2;
                 else lo = m1;
             }
-            return Dist(Vector3.LerpUnclamped(a, b, lo), box);
+            return Vector3.LerpUnclamped(a, b, lo);
         }
 
         static bool Overlap(Bounds a, Bounds b)
@@ -314,17 +376,20 @@ namespace UnityEngine
             return Gap(a, b, out axis) < 0;
         }
 
-        /// <summary>Sweeps a box of half size e, or a sphere of radius r (a ray when both are zero), along dir.
-        /// A shape that starts inside a collider does not hit it.</summary>
-        static bool Cast(Vector3 origin, Vector3 e, float r, Vector3 dir, out RaycastHit hit, float maxDistance, int mask, QueryTriggerInteraction q)
+        /// <summary>Sweeps a box of half size half turned by turn, or a sphere of radius r (a ray when both are zero),
+        /// along dir, in each collider's frame (Frame), where the box is its bounds. A shape that starts inside a
+        /// collider does not hit it.</summary>
+        static bool Cast(Vector3 from, Vector3 half, Quaternion turn, float r, Vector3 dir, out RaycastHit hit, float maxDistance, int mask, QueryTriggerInteraction q)
         {
             hit = new RaycastHit();
-            Vector3 d = dir.normalized;
-            if (d == Vector3.zero) return false;
+            Vector3 w = dir.normalized;
+            if (w == Vector3.zero) return false;
             float best = maxDistance;
             foreach (Collider c in Candidates(mask, q))
             {
-                Bounds b = c.bounds;
+                Quaternion to;
+                Bounds b = Frame(c, out to);
+                Vector3 origin = Turn(from, b, to), d = Quaternion.Inverse(to) * w, e = Extents(half, Quaternion.Inverse(to) * turn);
                 Vector3 lo = b.min - e - Vector3.one * r, hi = b.max + e + Vector3.one * r;
                 float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
                 int axis = 0;
@@ -366,24 +431,24 @@ namespace UnityEngine
                     normal[axis] = d[axis] > 0 ? -1 : 1;
                 }
                 best = enter;
-                hit = new RaycastHit { collider = c, point = point, normal = normal, distance = enter };
+                hit = new RaycastHit { collider = c, point = Turn(point, b, to, true), normal = to * normal, distance = enter };
             }
             return hit.collider != null;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Cast(origin, Vector3.zero, 0, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+            return Cast(origin, Vector3.zero, Quaternion.identity, 0, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Cast(origin, Vector3.zero, radius, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+            return Cast(origin, Vector3.zero, Quaternion.identity, radius, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Cast(center, Extents(halfExtents, orientation), 0, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+            return Cast(center, halfExtents, orientation, 0, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
@@ -394,18 +459,32 @@ namespace UnityEngine
 
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layermask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            Bounds box = new Bounds { center = center, extents = Extents(halfExtents, orientation) };
-            return Candidates(layermask, queryTriggerInteraction).Any(c => Overlap(box, c.bounds));
+            return Candidates(layermask, queryTriggerInteraction).Any(c =>
+            {
+                Quaternion t;
+                Bounds b = Frame(c, out t);
+                return Overlap(new Bounds { center = Turn(center, b, t), extents = Extents(halfExtents, Quaternion.Inverse(t) * orientation) }, b);
+            });
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Candidates(layerMask, queryTriggerInteraction).Where(c => Dist(position, c.bounds) < radius).ToArray();
+            return Candidates(layerMask, queryTriggerInteraction).Where(c =>
+            {
+                Quaternion t;
+                Bounds b = Frame(c, out t);
+                return Dist(Turn(position, b, t), b) < radius;
+            }).ToArray();
         }
 
         public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Candidates(layerMask, queryTriggerInteraction).Where(c => Dist(point0, point1, c.bounds) < radius).ToArray();
+            return Candidates(layerMask, queryTriggerInteraction).Where(c =>
+            {
+                Quaternion t;
+                Bounds b = Frame(c, out t);
+                return Dist(Nearest(Turn(point0, b, t), Turn(point1, b, t), b), b) < radius;
+            }).ToArray();
         }
 
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask, QueryTriggerInteraction queryTriggerInteraction)

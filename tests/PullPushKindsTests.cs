@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+
+public class PullPushKindsTests
+{
+    static T Block<T>(string name, float x, float y) where T : PullPushable
+    {
+        T b = Scenes.Box(name, null, x, y, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<T>();
+        b.tag = TagHelper.PullPush1;
+        b.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
+        b._rightTopPoint = Corner(b, 0.5f, 0.5f);
+        b._rightBottomPoint = Corner(b, 0.5f, -0.5f);
+        b._leftTopPoint = Corner(b, -0.5f, 0.5f);
+        b._leftBottomPoint = Corner(b, -0.5f, -0.5f);
+        return b;
+    }
+
+    static Transform Corner(Component b, float x, float y)
+    {
+        Transform t = Scenes.Obj("Corner", b.transform, LayerHelper.DynamicEnvironment).transform;
+        t.localPosition = new Vector3(x, y, 0);
+        return t;
+    }
+
+    // Walks from the left into the block and takes hold of it.
+    static PlayerControllerv1 Grab(Transform block)
+    {
+        PlayerControllerv1 p = Lab.Body;
+        Lab.Put(block.position.x - 2.5f);
+        Assert.True(Lab.HoldUntil(KeyCode.RightArrow, p.IsOnBump, 2));
+        Play.For(0.3f);
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.2f);
+        Assert.True(p.IsOnPullPushIdle());
+        return p;
+    }
+
+    [Fact]
+    public void ALogSoundsAsALogAndAStoneOnItWeighsHalfAsMuch()
+    {
+        Lab.NewGame();
+        PullPushableLog log = null;
+        EngineLoop.Build(() =>
+        {
+            log = Block<PullPushableLog>("Log", 4, 0.6f);
+            log.GetComponent<Rigidbody>().mass = 4;
+        });
+        Play.For(0.3f);
+        Assert.True(Lab.Posted("LogOnFloor"));
+        PlayerControllerv1 p = Grab(log.transform);
+        float x = log.transform.position.x;
+        Lab.Hold(KeyCode.RightArrow, 0.5f);
+        Assert.True(log.transform.position.x > x + 0.7f);
+        Assert.True(Lab.Posted("PullPushStartLog"));
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Play.For(0.2f);
+        Assert.Contains("PostEvent PullPushEndLog on Player", AkSoundEngine.log);
+
+        PullPushableStone stone = null;
+        EngineLoop.Build(() => stone = Block<PullPushableStone>("Top", log.transform.position.x, 1.7f));
+        Play.For(0.5f);
+        Assert.Equal(2, stone.GetComponent<Rigidbody>().mass);
+        Assert.True(stone.GetComponent<Rigidbody>().isKinematic);
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    // A block falling on the head kills above its kill speed; a soft one never does, and its
+    // mushroom fall lets it pass through the player.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ASoftBlockFallingOnTheHeadDoesNotKill(bool soft)
+    {
+        PlayerControllerv1 p = Lab.NewGame();
+        Vector3 at = p.transform.position;
+        float y = p.GetComponent<Collider>().bounds.max.y + 3;
+        PullPushable b = null;
+        EngineLoop.Build(() => b = soft ? Block<PullPushableSoft>("Mushroom", at.x, y) : Block<PullPushableStone>("Rock", at.x, y));
+        Play.For(1.2f);
+        Assert.Equal(!soft, GameSceneManager.instance.isPlayerDead);
+        if (!soft) return;
+        ((PullPushableSoft)b).MushroomFallEvent();
+        Assert.Equal(RigidbodyConstraints.None, b.GetComponent<Rigidbody>().constraints);
+        Assert.Equal(LayerMask.NameToLayer(LayerHelper.DynamicEnvironment2), b._leftTopPoint.gameObject.layer);
+        Play.For(0.5f);
+        Assert.True(b.transform.position.y < p.transform.position.y);
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    // With TestCollisionNormals on the held stone, something landing on it ends the grab.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SomethingLandingOnTheHeldBlockEndsTheGrab(bool normals)
+    {
+        Lab.NewGame(() => { if (normals) GameObject.Find("Stone").AddComponent<TestCollisionNormals>(); });
+        Transform stone = GameObject.Find("Stone").transform, room = stone.parent;
+        PlayerControllerv1 p = Grab(stone);
+        Scenes.Box("Rock", null, stone.position.x, stone.position.y + 2, 0.6f, 0.6f, LayerHelper.DynamicEnvironment).gameObject.AddComponent<Rigidbody>();
+        Play.For(1);
+        Assert.Equal(!normals, p.IsOnPullPush());
+        Assert.Equal(normals ? room : p.transform, stone.parent);
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Assert.Empty(EngineLoop.errors);
+    }
+}
