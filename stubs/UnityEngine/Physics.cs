@@ -423,7 +423,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    if (enter < 0) continue;
+                    // A ray from inside or on the surface doesn't hit that collider.
+                    if (enter < 0 || enter < 1e-5f && e == Vector3.zero) continue;
                     // On the face hit, the middle of where the moved shape meets the box.
                     Vector3 p = origin + d * enter;
                     point = Vector3.Scale(Vector3.Max(p - e, b.min) + Vector3.Min(p + e, b.max), Vector3.one * 0.5f);
