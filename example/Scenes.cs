@@ -90,6 +90,19 @@ public static class Scenes
         return a;
     }
 
+    // A 1x1 pushable block as the inspector sets one up: a body and its four corner points.
+    public static T Pushable<T>(string name, Transform parent, float x, float y) where T : PullPushable
+    {
+        T block = Box(name, parent, x, y, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<T>();
+        block.tag = TagHelper.PullPush1;
+        block.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
+        block._rightTopPoint = Point("RightTop", block.transform, 0.5f, 0.5f);
+        block._rightBottomPoint = Point("RightBottom", block.transform, 0.5f, -0.5f);
+        block._leftTopPoint = Point("LeftTop", block.transform, -0.5f, 0.5f);
+        block._leftBottomPoint = Point("LeftBottom", block.transform, -0.5f, -0.5f);
+        return block;
+    }
+
     static Transform Point(string name, Transform parent, float x, float y, float z = 0)
     {
         Transform t = Obj(name, parent).transform;
@@ -326,14 +339,7 @@ public static class Scenes
         Save(door.gameObject, 2);
         DialogueTrigger("DialogueTrigger1", room1, 32, 1, body.gameObject);
 
-        PullPushableStone stone = Box("Stone", room1, 37, 0.5f, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<PullPushableStone>();
-        stone.tag = TagHelper.PullPush1;
-        stone.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
-        stone._rightTopPoint = Point("RightTop", stone.transform, 0.5f, 0.5f);
-        stone._rightBottomPoint = Point("RightBottom", stone.transform, 0.5f, -0.5f);
-        stone._leftTopPoint = Point("LeftTop", stone.transform, -0.5f, 0.5f);
-        stone._leftBottomPoint = Point("LeftBottom", stone.transform, -0.5f, -0.5f);
-        Save(stone.gameObject, 3);
+        Save(Pushable<PullPushableStone>("Stone", room1, 37, 0.5f).gameObject, 3);
 
         Box("Spikes", room1, 41, 0.15f, 2, 0.3f, LayerHelper.PlayerKiller, true);
     }

@@ -9,26 +9,6 @@ public class ClimbAndPullPushTests
         Scenes.Box("Rope", null, x, 3.5f, 0.2f, 6, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<Climbable>();
     }
 
-    // A pushable block as the inspector sets one up: a body and its four corner points.
-    static PullPushableStone Block(string name, float x, float y)
-    {
-        PullPushableStone b = Scenes.Box(name, null, x, y, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<PullPushableStone>();
-        b.tag = TagHelper.PullPush1;
-        b.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
-        b._rightTopPoint = Corner(b, 0.5f, 0.5f);
-        b._rightBottomPoint = Corner(b, 0.5f, -0.5f);
-        b._leftTopPoint = Corner(b, -0.5f, 0.5f);
-        b._leftBottomPoint = Corner(b, -0.5f, -0.5f);
-        return b;
-    }
-
-    static Transform Corner(Component b, float x, float y)
-    {
-        Transform t = Scenes.Obj("Corner", b.transform, LayerHelper.DynamicEnvironment).transform;
-        t.localPosition = new Vector3(x, y, 0);
-        return t;
-    }
-
     [Fact]
     public void ClimbsARopeUpAndDownAndLetsGo()
     {
@@ -148,7 +128,7 @@ public class ClimbAndPullPushTests
     {
         Lab.NewGame();
         Transform stone = GameObject.Find("Stone").transform;
-        if (stacked) EngineLoop.Build(() => Block("Top", stone.position.x, stone.position.y + 1.05f));
+        if (stacked) EngineLoop.Build(() => Scenes.Pushable<PullPushableStone>("Top", null, stone.position.x, stone.position.y + 1.05f));
         Play.For(0.3f);
         PlayerControllerv1 p = GrabFrom(2.5f);
         float x = stone.position.x;
@@ -170,7 +150,7 @@ public class ClimbAndPullPushTests
         EngineLoop.Build(() =>
         {
             Lab.Solid("Shelf", 100.8f, -0.5f, 1.6f, 1);
-            Block("Crate", 100.9f, 0.5f);
+            Scenes.Pushable<PullPushableStone>("Crate", null, 100.9f, 0.5f);
         });
         Play.For(0.3f);
         PlayerControllerv1 p = GrabFrom(-0.8f, "Crate");

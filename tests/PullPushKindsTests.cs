@@ -3,25 +3,6 @@ using Xunit;
 
 public class PullPushKindsTests
 {
-    static T Block<T>(string name, float x, float y) where T : PullPushable
-    {
-        T b = Scenes.Box(name, null, x, y, 1, 1, LayerHelper.DynamicEnvironment).gameObject.AddComponent<T>();
-        b.tag = TagHelper.PullPush1;
-        b.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
-        b._rightTopPoint = Corner(b, 0.5f, 0.5f);
-        b._rightBottomPoint = Corner(b, 0.5f, -0.5f);
-        b._leftTopPoint = Corner(b, -0.5f, 0.5f);
-        b._leftBottomPoint = Corner(b, -0.5f, -0.5f);
-        return b;
-    }
-
-    static Transform Corner(Component b, float x, float y)
-    {
-        Transform t = Scenes.Obj("Corner", b.transform, LayerHelper.DynamicEnvironment).transform;
-        t.localPosition = new Vector3(x, y, 0);
-        return t;
-    }
-
     // Walks from the left into the block and takes hold of it.
     static PlayerControllerv1 Grab(Transform block)
     {
@@ -42,7 +23,7 @@ public class PullPushKindsTests
         PullPushableLog log = null;
         EngineLoop.Build(() =>
         {
-            log = Block<PullPushableLog>("Log", 4, 0.6f);
+            log = Scenes.Pushable<PullPushableLog>("Log", null, 4, 0.6f);
             log.GetComponent<Rigidbody>().mass = 4;
         });
         Play.For(0.3f);
@@ -57,7 +38,7 @@ public class PullPushKindsTests
         Assert.Contains("PostEvent PullPushEndLog on Player", AkSoundEngine.log);
 
         PullPushableStone stone = null;
-        EngineLoop.Build(() => stone = Block<PullPushableStone>("Top", log.transform.position.x, 1.7f));
+        EngineLoop.Build(() => stone = Scenes.Pushable<PullPushableStone>("Top", null, log.transform.position.x, 1.7f));
         Play.For(0.5f);
         Assert.Equal(2, stone.GetComponent<Rigidbody>().mass);
         Assert.True(stone.GetComponent<Rigidbody>().isKinematic);
@@ -75,7 +56,7 @@ public class PullPushKindsTests
         Vector3 at = p.transform.position;
         float y = p.GetComponent<Collider>().bounds.max.y + 3;
         PullPushable b = null;
-        EngineLoop.Build(() => b = soft ? Block<PullPushableSoft>("Mushroom", at.x, y) : Block<PullPushableStone>("Rock", at.x, y));
+        EngineLoop.Build(() => b = soft ? Scenes.Pushable<PullPushableSoft>("Mushroom", null, at.x, y) : Scenes.Pushable<PullPushableStone>("Rock", null, at.x, y));
         Play.For(1.2f);
         Assert.Equal(!soft, GameSceneManager.instance.isPlayerDead);
         if (!soft) return;
