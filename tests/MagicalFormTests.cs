@@ -87,4 +87,30 @@ public class MagicalFormTests
         if (passable) Assert.Equal(4, form.transform.position.x, 3);
         Assert.Empty(EngineLoop.errors);
     }
+
+    // An achievement only the form can reach, wired as the inspector does: the form's entry runs
+    // GetAchievementWithMagicalForm.
+    [Fact]
+    public void TheFormTakesItsAchievement()
+    {
+        PlayerControllerv1 body = Lab.NewGame(), form = Lab.Form;
+        Achievement prize = null;
+        EngineLoop.Build(() =>
+        {
+            prize = Scenes.Box("Achievement", null, body.transform.position.x + 3, 1, 1, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<Achievement>();
+            prize.chapter = 1;
+            prize.id = 4;
+            TriggerEventHandler handler = prize.gameObject.AddComponent<TriggerEventHandler>();
+            handler.gameObjects.Add(form.gameObject);
+            handler.delays.Add(0);
+            handler.disableAfterUse.Add(true);
+            handler.events.Add(Pieces.Listen(prize.GetAchievementWithMagicalForm));
+        });
+        Lab.Hold(KeyCode.F, 0.1f);
+        Lab.Hold(KeyCode.RightArrow, 0.6f);
+        Play.For(0.1f);
+        Assert.Equal(new[] { "ACHIEVEMENT_1_4" }, SteamworksManager.instance.achievements);
+        Assert.False(prize.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.errors);
+    }
 }
