@@ -384,6 +384,8 @@ public static class Scenes
         controller.DynamicEnvLayerMask = LayerMask.GetMask(LayerHelper.DynamicEnvironment);
         // The side probes, from the lower hemisphere's centre, reach the floor under the capsule.
         controller.SlopeValues.slopeCheckDistance = 0.5f;
+        // A fall gathers speed for 0.41 s at most, so a hard landing needs a least fall time under that.
+        controller.JumpValues.HardFallMinTime = 0.35f;
         go.AddComponent<PlayerInput>();
         go.AddComponent<PlayerAnimationHandler>();
         go.AddComponent<PlayerSounds>();

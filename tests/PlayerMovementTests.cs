@@ -42,14 +42,13 @@ public class PlayerMovementTests
         Assert.Empty(EngineLoop.errors);
     }
 
-    // A scene sets the hard landing's least fall time; the fall speeds up for 0.41 s at most.
+    // The start's scene sets the hard landing's least fall time under the 0.41 s a fall speeds up.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
     public void OnlyALongFallLandsHardAndHoldsTheBodyUntilTheLandingEnds(bool fromHigh)
     {
         PlayerControllerv1 p = Lab.NewGame();
-        p.JumpValues.HardFallMinTime = 0.35f;
         if (fromHigh) p.transform.position += new Vector3(0, 6, 0);
         else Lab.Hold(KeyCode.Space, 0.1f);
         Play.Until(p.IsFalling, 1);
