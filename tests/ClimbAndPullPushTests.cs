@@ -71,24 +71,12 @@ public class ClimbAndPullPushTests
         Input.ReleaseKey(KeyCode.LeftControl);
     }
 
-    static PlayerControllerv1 GrabFrom(float side, string stone = "Stone")
-    {
-        PlayerControllerv1 p = Lab.Body;
-        Lab.Put(Lab.X(stone) + side);
-        Assert.True(Lab.HoldUntil(side < 0 ? KeyCode.RightArrow : KeyCode.LeftArrow, p.IsOnBump, 2));
-        Play.For(0.3f);
-        Input.PressKey(KeyCode.LeftControl);
-        Play.For(0.2f);
-        Assert.True(p.IsOnPullPushIdle());
-        return p;
-    }
-
     [Fact]
     public void PushesAndPullsTheStone()
     {
         Lab.NewGame();
         Transform stone = GameObject.Find("Stone").transform, room = stone.parent;
-        PlayerControllerv1 p = GrabFrom(-2.5f);
+        PlayerControllerv1 p = Lab.Grab(Lab.X("Stone"), -2.5f);
         Assert.Equal(p.transform, stone.parent);
         Assert.Equal(LayerMask.NameToLayer(LayerHelper.DynamicEnvironment2), stone.gameObject.layer);
         float gap = stone.position.x - p.transform.position.x, x = stone.position.x;
@@ -130,7 +118,7 @@ public class ClimbAndPullPushTests
         Transform stone = GameObject.Find("Stone").transform;
         if (stacked) EngineLoop.Build(() => Scenes.Pushable<PullPushableStone>("Top", null, stone.position.x, stone.position.y + 1.05f));
         Play.For(0.3f);
-        PlayerControllerv1 p = GrabFrom(2.5f);
+        PlayerControllerv1 p = Lab.Grab(Lab.X("Stone"), 2.5f);
         float x = stone.position.x;
         Assert.True(Lab.HoldUntil(KeyCode.LeftArrow, p.IsPullPushMovementLocked, 5));
         Assert.Equal("PostEvent PullPushEndStone on Player", AkSoundEngine.log.Last(l => l.StartsWith("PostEvent")));
@@ -153,7 +141,7 @@ public class ClimbAndPullPushTests
             Scenes.Pushable<PullPushableStone>("Crate", null, 100.9f, 0.5f);
         });
         Play.For(0.3f);
-        PlayerControllerv1 p = GrabFrom(-0.8f, "Crate");
+        PlayerControllerv1 p = Lab.Grab(Lab.X("Crate"), -0.8f);
         float x = p.transform.position.x;
         Lab.Hold(KeyCode.LeftArrow, 0.5f);
         Assert.True(p.IsOnPullPushIdle());

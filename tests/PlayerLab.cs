@@ -43,6 +43,19 @@ static class Lab
         Play.For(0.2f);
     }
 
+    /// <summary>Walks from side of the block at blockX into it and takes hold of it.</summary>
+    public static PlayerControllerv1 Grab(float blockX, float side)
+    {
+        PlayerControllerv1 p = Body;
+        Put(blockX + side);
+        Xunit.Assert.True(HoldUntil(side < 0 ? KeyCode.RightArrow : KeyCode.LeftArrow, p.IsOnBump, 2));
+        Play.For(0.3f);
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.2f);
+        Xunit.Assert.True(p.IsOnPullPushIdle());
+        return p;
+    }
+
     public static float X(string name)
     {
         return GameObject.Find(name).transform.position.x;

@@ -3,19 +3,6 @@ using Xunit;
 
 public class PullPushKindsTests
 {
-    // Walks from the left into the block and takes hold of it.
-    static PlayerControllerv1 Grab(Transform block)
-    {
-        PlayerControllerv1 p = Lab.Body;
-        Lab.Put(block.position.x - 2.5f);
-        Assert.True(Lab.HoldUntil(KeyCode.RightArrow, p.IsOnBump, 2));
-        Play.For(0.3f);
-        Input.PressKey(KeyCode.LeftControl);
-        Play.For(0.2f);
-        Assert.True(p.IsOnPullPushIdle());
-        return p;
-    }
-
     [Fact]
     public void ALogSoundsAsALogAndAStoneOnItWeighsHalfAsMuch()
     {
@@ -28,7 +15,7 @@ public class PullPushKindsTests
         });
         Play.For(0.3f);
         Assert.True(Lab.Posted("LogOnFloor"));
-        PlayerControllerv1 p = Grab(log.transform);
+        PlayerControllerv1 p = Lab.Grab(log.transform.position.x, -2.5f);
         float x = log.transform.position.x;
         Lab.Hold(KeyCode.RightArrow, 0.5f);
         Assert.True(log.transform.position.x > x + 0.7f);
@@ -76,7 +63,7 @@ public class PullPushKindsTests
     {
         Lab.NewGame(() => { if (normals) GameObject.Find("Stone").AddComponent<TestCollisionNormals>(); });
         Transform stone = GameObject.Find("Stone").transform, room = stone.parent;
-        PlayerControllerv1 p = Grab(stone);
+        PlayerControllerv1 p = Lab.Grab(stone.position.x, -2.5f);
         Scenes.Box("Rock", null, stone.position.x, stone.position.y + 2, 0.6f, 0.6f, LayerHelper.DynamicEnvironment).gameObject.AddComponent<Rigidbody>();
         Play.For(1);
         Assert.Equal(!normals, p.IsOnPullPush());
