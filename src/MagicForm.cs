@@ -48,7 +48,7 @@ public class MagicForm : MonoBehaviour
         energy = maxEnergy;
         _distance = 0;
         IsActive = true;
-        controller.OnMagicalEnter?.Invoke();
+        if (controller.OnMagicalEnter != null) controller.OnMagicalEnter();
     }
 
     // Called by the form's MagicalProjection
@@ -57,8 +57,8 @@ public class MagicForm : MonoBehaviour
         if (!IsActive) return;
 
         Leave(true);
-        controller.OnMagicalExit?.Invoke();
-        controller.OnMagicalExitSound?.Invoke();
+        if (controller.OnMagicalExit != null) controller.OnMagicalExit();
+        if (controller.OnMagicalExitSound != null) controller.OnMagicalExitSound();
     }
 
     public void ForceExit()
@@ -66,7 +66,7 @@ public class MagicForm : MonoBehaviour
         if (!IsActive) return;
 
         Leave(true);
-        controller.OnMagicalForceExit?.Invoke();
+        if (controller.OnMagicalForceExit != null) controller.OnMagicalForceExit();
     }
 
     // On death: the body's input stays frozen
@@ -83,6 +83,6 @@ public class MagicForm : MonoBehaviour
         if (returnInput) controller.FreezeInput = false;
         controller.DisableMagicalPullPushCollider();
         GameSceneManager.instance.ResetActiveRooms();
-        EventManager.instance.MagicalFormInteractableReset?.Invoke();
+        if (EventManager.instance.MagicalFormInteractableReset != null) EventManager.instance.MagicalFormInteractableReset();
     }
 }

@@ -28,7 +28,7 @@ public class MagicalProjection : MonoBehaviour
         if (PlayerControllerv1.IsPositionAvailable(target, ~LayerMask.GetMask(LayerHelper.MagicalForm, LayerHelper.Player, LayerHelper.PullPushColliders, LayerHelper.Camera, LayerHelper.Ignore)))
         {
             transform.position = target;
-            controller.OnMagicalFormWallPassSuccess?.Invoke();
+            if (controller.OnMagicalFormWallPassSuccess != null) controller.OnMagicalFormWallPassSuccess();
         }
     }
 }

@@ -15,7 +15,7 @@ public class PlayerDeath : MonoBehaviour, IDeath
         if (GameSceneManager.instance.isPlayerDead) return;
 
         GameSceneManager.instance.isPlayerDead = true;
-        EventManager.instance.OnDieStateStart?.Invoke(deathTrigger);
+        if (EventManager.instance.OnDieStateStart != null) EventManager.instance.OnDieStateStart(deathTrigger);
         GameSceneManager.instance.playerController.Die();
 
         TimeManager.instance.StartTimer(deathDuration, delegate

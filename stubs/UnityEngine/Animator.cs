@@ -48,7 +48,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { values[name] = true; }
         public void ResetTrigger(string name) { values.Remove(name); }
         public float GetFloat(string name) { return Get<float>(name); }
-        public int GetInteger(string name) { return Get<int>(name); }
         public bool GetBool(string name) { return Get<bool>(name); }
         T Get<T>(string name) { return values.TryGetValue(name, out object v) && v is T ? (T)v : default(T); }
 

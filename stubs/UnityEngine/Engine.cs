@@ -99,10 +99,7 @@ namespace UnityEngine
             }
             return Blocked ? 0f : best;
         }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-        public static bool GetButton(string name) { return !Blocked && Entries(name).Any(a => held.Contains(a.positive) || held.Contains(a.negative)); }
         public static bool GetButtonDown(string name) { return !Blocked && Entries(name).Any(a => down.Contains(a.positive) || down.Contains(a.negative)); }
-        public static bool GetButtonUp(string name) { return !Blocked && Entries(name).Any(a => up.Contains(a.positive) || up.Contains(a.negative)); }
         public static bool GetKey(KeyCode k) { return !Blocked && held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return !Blocked && down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return !Blocked && up.Contains(k); }
@@ -179,7 +176,6 @@ namespace UnityEngine
     {
         public static int vSyncCount = 1;
         public static int masterTextureLimit;
-        public static int globalTextureMipmapLimit { get { return masterTextureLimit; } set { masterTextureLimit = value; } }
     }
 
     public static class Debug
@@ -191,8 +187,6 @@ namespace UnityEngine
         public static void LogError(object message) { output("Error: " + message); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 
     public static class Resources

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal Action work;
         internal int framesLeft = 1;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public bool allowSceneActivation = true;
     }
 }
@@ -24,7 +23,6 @@ namespace UnityEngine.SceneManagement
         readonly int index;
         internal Scene(int index) { this.index = index; }
         public int buildIndex { get { return index; } }
-        public int handle { get { return index; } }
         public string name
         {
             get
@@ -34,7 +32,6 @@ namespace UnityEngine.SceneManagement
             }
         }
         public bool isLoaded { get { return EngineLoop.loadedScenes.Contains(index); } }
-        public bool IsValid() { return index >= 0; }
         public static bool operator ==(Scene a, Scene b) { return a.index == b.index; }
         public static bool operator !=(Scene a, Scene b) { return a.index != b.index; }
         public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
@@ -44,12 +41,9 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
-        public static int sceneCount { get { return EngineLoop.loadedScenes.Count; } }
         public static Scene GetActiveScene() { return new Scene(EngineLoop.activeScene); }
         public static Scene GetSceneByBuildIndex(int i) { return new Scene(i); }
-        public static Scene GetSceneAt(int i) { return new Scene(EngineLoop.loadedScenes[i]); }
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -79,24 +73,17 @@ namespace UnityEngine.SceneManagement
             }
             EngineLoop.loadedScenes.Remove(buildIndex);
             if (EngineLoop.activeScene == buildIndex && EngineLoop.loadedScenes.Count > 0) EngineLoop.activeScene = EngineLoop.loadedScenes[0];
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(buildIndex));
             return true;
         }
         public static bool UnloadScene(Scene scene) { return UnloadScene(scene.buildIndex); }
         public static bool UnloadScene(string name) { return UnloadScene(IndexOf(name)); }
-        public static AsyncOperation UnloadSceneAsync(int buildIndex)
-        {
-            AsyncOperation op = new AsyncOperation { work = () => UnloadScene(buildIndex) };
-            EngineLoop.sceneOps.Add(op);
-            return op;
-        }
 
         static int IndexOf(string name)
         {
             return EngineLoop.sceneBuilders.Where(b => b.Value.Key == name).Select(b => b.Key).DefaultIfEmpty(-1).First();
         }
 
-        internal static void ClearHandlers() { sceneLoaded = null; sceneUnloaded = null; }
+        internal static void ClearHandlers() { sceneLoaded = null; }
 
         internal static void Progress()
         {
