@@ -5,8 +5,9 @@
 //
 // Script lines, run in order (# starts a comment): "wait <seconds>" plays frames of 1/60 s;
 // "press <KeyCode>" and "release <KeyCode>" hold and let go of a key; "axis <joystick axis> <value>"
-// sets a joystick axis; "click <GameObject name>" clicks that active UI button; "focus lost" and
-// "focus gained" are the window's focus; "end" stops.
+// sets a joystick axis; "click <GameObject name>" clicks that active UI button; "select <GameObject
+// name> <index>" chooses that item of that active dropdown; "focus lost" and "focus gained" are the
+// window's focus; "end" stops.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -74,6 +75,7 @@ public static class Program
             else if (command == "release") Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
             else if (command == "axis") Input.SetJoystickAxis(arg.Substring(0, arg.LastIndexOf(' ')), float.Parse(arg.Substring(arg.LastIndexOf(' ')), CultureInfo.InvariantCulture));
             else if (command == "click") Click(arg);
+            else if (command == "select") Select(arg.Substring(0, arg.LastIndexOf(' ')), int.Parse(arg.Substring(arg.LastIndexOf(' '))));
             else if (command == "focus") EngineLoop.SetFocus(arg == "gained");
             else throw new ArgumentException("unknown command: " + line);
         }
@@ -93,6 +95,20 @@ public static class Program
             return;
         }
         try { button.onClick.Invoke(); }
+        catch (Exception e) { EngineLoop.errors.Add(e); Say("log: Error: " + e); }
+    }
+
+    // Chooses that item of the active dropdown of that name as a player would: onValueChanged runs.
+    static void Select(string name, int index)
+    {
+        GameObject go = GameObject.Find(name);
+        Dropdown drop = go == null ? null : go.GetComponent<Dropdown>();
+        if (drop == null || !drop.interactable)
+        {
+            Say("no dropdown to choose from: " + name);
+            return;
+        }
+        try { drop.value = index; }
         catch (Exception e) { EngineLoop.errors.Add(e); Say("log: Error: " + e); }
     }
 
@@ -132,6 +148,12 @@ public static class Program
 
         GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
         Watch("selected", selected == null ? "" : selected.name + selected.GetInstanceID(), selected == null ? null : "selected: " + selected.name, "");
+
+        foreach (Dropdown drop in UnityEngine.Object.FindObjectsOfType<Dropdown>())
+        {
+            string shown = drop.value < drop.options.Count ? drop.options[drop.value].text : "";
+            Watch(drop, shown, drop.name + " shows: " + shown);
+        }
 
         foreach (SubtitleHelper subtitle in UnityEngine.Object.FindObjectsOfType<SubtitleHelper>())
         {

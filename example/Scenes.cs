@@ -167,7 +167,7 @@ public static class Scenes
             spiders.value = OptionsManager.instance.GetSelectedArachno();
             select.OnOptions();
         }));
-        Button("Apply", options.transform, Show(options, menu, select.OnMainMenu));
+        Button("Apply", options.transform, Show(options, menu, () => { OptionsManager.instance.ApplyChanges(); select.OnMainMenu(); }));
         Button("Back", options.transform, Show(options, menu, () => { OptionsManager.instance.RevertChanges(); select.OnMainMenu(); }));
 
         select.extrasDefault = Button("Collectibles", extras.transform, Show(extras, gallery, select.OnCollectibles)).gameObject;
@@ -256,6 +256,7 @@ public static class Scenes
         select.optionsDefault = Dropdown("Vsync", options.transform, typeof(VsyncChanger));
         Dropdown("Texture Quality", options.transform, typeof(TextureChanger));
         Dropdown("Subtitle Language", options.transform, typeof(SubtitleLanguageChanger));
+        Button("Apply", options.transform, Show(options, pause, () => { OptionsManager.instance.ApplyChanges(); EventSystem.current.SetSelectedGameObject(scene.defaultMenuItem); }));
         Button("Back", options.transform, Show(options, pause, () => { OptionsManager.instance.RevertChanges(); EventSystem.current.SetSelectedGameObject(scene.defaultMenuItem); }));
         ControlsHelper hints = controls.AddComponent<ControlsHelper>();
         hints.keyboard = Panel("KeyboardControls", controls.transform);

@@ -20,11 +20,12 @@ public class OptionsManager : MonoBehaviour
     private int selectedSubtitleLanguage;
     private List<string> subtitleLanguages = new List<string> { "English", "Türkçe", "Deutsch", "Français", "Italiano", "Español", "Português", "Русский", "中文", "日本語" };
 
-    private int startVsync;
-    private int startTexture;
-    private int startSubtitleLanguage;
-    private int startSubtitle;
-    private int startArachno;
+    // The choices last applied, which RevertChanges returns to.
+    private int appliedVsync;
+    private int appliedTexture;
+    private int appliedSubtitleLanguage;
+    private int appliedSubtitle;
+    private int appliedArachno;
 
     private void Awake()
     {
@@ -41,11 +42,9 @@ public class OptionsManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         // Vsync index is the vSyncCount (off, every frame); texture index is the mipmap limit
         // (full, half, quarter resolution).
-        selectedVsync = startVsync = QualitySettings.vSyncCount;
-        selectedTexture = startTexture = QualitySettings.masterTextureLimit;
-        startSubtitleLanguage = selectedSubtitleLanguage;
-        startSubtitle = selectedSubtitle;
-        startArachno = selectedArachno;
+        selectedVsync = QualitySettings.vSyncCount;
+        selectedTexture = QualitySettings.masterTextureLimit;
+        ApplyChanges();
     }
 
     public List<string> GetVsyncString()
@@ -117,14 +116,26 @@ public class OptionsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts every option back as it was when the game started.
+    /// Keeps the current choices as the ones RevertChanges returns to.
+    /// </summary>
+    public void ApplyChanges()
+    {
+        appliedVsync = selectedVsync;
+        appliedTexture = selectedTexture;
+        appliedSubtitleLanguage = selectedSubtitleLanguage;
+        appliedSubtitle = selectedSubtitle;
+        appliedArachno = selectedArachno;
+    }
+
+    /// <summary>
+    /// Puts every option back as it was last applied, or as the game started.
     /// </summary>
     public void RevertChanges()
     {
-        ChangeVsyncQuality(startVsync);
-        ChangeTextureQuality(startTexture);
-        ChangeSubtitleLanguage(startSubtitleLanguage);
-        ChangeSubtitle(startSubtitle);
-        ChangeArachno(startArachno);
+        ChangeVsyncQuality(appliedVsync);
+        ChangeTextureQuality(appliedTexture);
+        ChangeSubtitleLanguage(appliedSubtitleLanguage);
+        ChangeSubtitle(appliedSubtitle);
+        ChangeArachno(appliedArachno);
     }
 }

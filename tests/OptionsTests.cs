@@ -35,7 +35,12 @@ public class OptionsTests : IDisposable
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Equal(2, QualitySettings.masterTextureLimit);
         Assert.Equal(new[] { "Hoch", "Mittel", "Niedrig" }, Drop("Texture Quality").options.Select(o => o.text));
+        Assert.Equal(2, Drop("Texture Quality").value);
+        Drop("Texture Quality").value = 0;
+        Assert.Equal(0, QualitySettings.masterTextureLimit);
         Play.Click("Apply");
+        Play.Click("Options");
+        Play.Click("Back");
 
         Ch1.Start("New Game");
         Input.PressKey(KeyCode.RightArrow);
@@ -63,6 +68,11 @@ public class OptionsTests : IDisposable
         Play.Click("Options");
         Assert.Equal(0, Drop("Subtitle Language").value);
         Assert.Equal(1, Drop("Vsync").value);
+        Drop("Vsync").value = 0;
+        Play.Click("Apply");
+        Play.Click("Options");
+        Play.Tap(KeyCode.Escape);
+        Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Empty(EngineLoop.errors);
     }
 

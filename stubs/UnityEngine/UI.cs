@@ -83,7 +83,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ClearOptions() { options.Clear(); _value = 0; }
+        public void ClearOptions() { options.Clear(); }
         public void AddOptions(List<string> options) { foreach (string s in options) this.options.Add(new OptionData(s)); }
     }
 }
