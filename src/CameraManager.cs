@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps the main camera on the active player, playerOffsetY above it at depth playerZ, or on the
-/// followed spline at the player's x. Checkpoints save and restore these values.
+/// Keeps the main camera on the active player's cameraFollowBone, playerOffsetY above it at depth
+/// playerZ, or on the followed spline at the bone's x. Checkpoints save and restore these values.
 /// </summary>
 public class CameraManager : MonoBehaviour
 {
@@ -25,10 +25,10 @@ public class CameraManager : MonoBehaviour
         }
     }
 
-    // After the player has moved this frame.
+    // After the player has moved this frame, on the bone its controller names for the camera.
     private void LateUpdate()
     {
-        Vector3 player = GameSceneManager.instance.GetActivePlayerController().transform.position;
+        Vector3 player = GameSceneManager.instance.GetActivePlayerController().cameraFollowBone.position;
         if (playerFollowSpline)
         {
             Camera.main.transform.position = playerSpline.GetPoint(player.x);

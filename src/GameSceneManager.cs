@@ -666,7 +666,7 @@ public class GameSceneManager : MonoBehaviour {
     //enables and disables the game rooms according to the last rooms visited by the player
     public void ResetActiveRooms()
     {
-        SetActiveRooms(playerActivatedRoom, false);
+        SetActiveRooms(playerActivatedRoom, false, true);
         // Keeps the static scene's rooms in step with this manager's rooms.
         StaticSceneManager.instance.ResetActiveRooms();
     }

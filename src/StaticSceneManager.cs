@@ -94,7 +94,7 @@ public class StaticSceneManager : MonoBehaviour
     /// </summary>
     public void ResetActiveRooms()
     {
-        SetActiveRooms(playerActivatedRoom, false, false);
+        SetActiveRooms(playerActivatedRoom, false, true);
     }
 
     /// <summary>

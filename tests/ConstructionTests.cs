@@ -108,16 +108,18 @@ public class ConstructionTests
     }
 
     [Fact]
-    public void ElevatorStopsWhenObstructedAndFreesItsLever()
+    public void ElevatorCarriesThePlayerStopsWhenObstructedAndFreesItsLever()
     {
         Play.Fresh();
+        Play.NewGame();
+        Transform player = GameSceneManager.instance.playerController.transform;
         SFLever lever = null;
         SFElevator elevator = null;
         EngineLoop.Build(() =>
         {
-            Scenes.Obj("TimeManager").AddComponent<TimeManager>();
             lever = Pieces.Lever("Lever", 2);
-            GameObject box = Scenes.Box("Elevator", null, 0, 0, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
+            // Sunk in the ground under the player, who is built before it.
+            GameObject box = Scenes.Box("Elevator", null, 0, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
             box.AddComponent<DynamicObjectTracker>();
             elevator = Pieces.Construct<SFElevator>(box, 2);
             elevator.floors[1].position = new Vector3(0, 3, 0);
@@ -128,8 +130,10 @@ public class ConstructionTests
         lever.IncLever();
         Play.For(0.5f);
         Assert.True(lever.disabledByLinkedConstruction);
+        Assert.Equal(elevator.transform.position.y + 0.87f, player.position.y, 2);
         Play.For(1.5f);
-        Assert.Equal(3, elevator.transform.position.y, 3);
+        Assert.Equal(2.75f, elevator.transform.position.y, 3);
+        Assert.Equal(3.62f, player.position.y, 2);
         Assert.False(lever.disabledByLinkedConstruction);
 
         Scenes.Box("Crate", null, 0, 1, 1, 0.5f, LayerHelper.Player);

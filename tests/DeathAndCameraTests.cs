@@ -113,8 +113,10 @@ public class DeathAndCameraTests
     {
         PlayerControllerv1 p = Lab.NewGame();
         CameraManager cam = CameraManager.instance;
+        p.cameraFollowBone = Scenes.Obj("Head", p.transform).transform;
+        p.cameraFollowBone.localPosition = Vector3.up;
         Lab.Hold(KeyCode.RightArrow, 0.3f);
-        Vector3 at = p.transform.position;
+        Vector3 at = p.cameraFollowBone.position;
         Assert.Equal(new Vector3(at.x, at.y + cam.playerOffsetY, cam.playerZ), Camera.main.transform.position);
         Lab.Hold(KeyCode.F, 0.1f);
         Lab.Hold(KeyCode.LeftArrow, 0.3f);

@@ -67,6 +67,11 @@ public class TimeAndRoomTests
         Assert.Equal(3, scene.activeRooms);
         Assert.Equal("Room0,Room1", Shown(scene.roomList));
         Assert.Equal("Room0 Backdrop,Room1 Backdrop", Shown(StaticSceneManager.instance.roomList));
+        // Back into room 1's handler: the body's mask again, with room 0 still previewed.
+        Input.PressKey(KeyCode.RightArrow);
+        Assert.True(Play.Until(() => scene.activeRooms == 2, 3));
+        Input.ReleaseKey(KeyCode.RightArrow);
+        Assert.Equal("Room0,Room1", Shown(scene.roomList));
 
         Hold(KeyCode.F, 0.2f);
         Assert.Equal("Player", scene.GetActivePlayerController().name);
