@@ -342,6 +342,11 @@ public static class Scenes
         Save(Pushable<PullPushableStone>("Stone", room1, 37, 0.5f).gameObject, 3);
 
         Box("Spikes", room1, 41, 0.15f, 2, 0.3f, LayerHelper.PlayerKiller, true);
+
+        // The chapter's end, past the spikes, sets the next chapter's static scene as the furthest reached.
+        SingleTriggerEventHandler end = Trigger("ChapterEnd", room1, 44, body.gameObject);
+        GameManagerBridge game = end.gameObject.AddComponent<GameManagerBridge>();
+        end.m_event.AddListener(() => game.SetMaxScene(3));
     }
 
     // The construction's states, each with an empty callback, as the inspector builds them.
@@ -353,17 +358,23 @@ public static class Scenes
         c.SetStateListLength(count);
     }
 
-    // A trigger that shows a chapter 1 dialogue, once, when the body walks in.
-    static void DialogueTrigger(string name, Transform room, float x, int dialogue, GameObject player)
+    // A trigger whose event is called, once, when the body walks in.
+    static SingleTriggerEventHandler Trigger(string name, Transform room, float x, GameObject player)
     {
-        GameObject go = Box(name, room, x, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject;
-        SingleTriggerEventHandler trigger = go.AddComponent<SingleTriggerEventHandler>();
-        DialogueBridge bridge = go.AddComponent<DialogueBridge>();
+        SingleTriggerEventHandler trigger = Box(name, room, x, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<SingleTriggerEventHandler>();
         trigger.gameObjects = new List<GameObject> { player };
         trigger.disableAfterUse = true;
         trigger.tag = "";
         trigger.delay = 0.2f;
         trigger.m_event = new UnityEvent();
+        return trigger;
+    }
+
+    // A trigger that shows a chapter 1 dialogue.
+    static void DialogueTrigger(string name, Transform room, float x, int dialogue, GameObject player)
+    {
+        SingleTriggerEventHandler trigger = Trigger(name, room, x, player);
+        DialogueBridge bridge = trigger.gameObject.AddComponent<DialogueBridge>();
         trigger.m_event.AddListener(() => bridge.StartDialogue(dialogue));
     }
 
@@ -382,8 +393,9 @@ public static class Scenes
         PlayerControllerv1 controller = go.AddComponent<PlayerControllerv1>();
         controller.StaticEnvLayerMask = LayerMask.GetMask(LayerHelper.StaticEnvironment, LayerHelper.StaticEnvironment2, LayerHelper.StaticEnvironment3, LayerHelper.Wall);
         controller.DynamicEnvLayerMask = LayerMask.GetMask(LayerHelper.DynamicEnvironment);
-        // The side probes, from the lower hemisphere's centre, reach the floor under the capsule.
-        controller.SlopeValues.slopeCheckDistance = 0.5f;
+        // The side probes, from the lower hemisphere's centre, reach a 45 degree slope under the
+        // downhill side, so a steep slope starts the slide.
+        controller.SlopeValues.slopeCheckDistance = 1;
         // A fall gathers speed for 0.41 s at most, so a hard landing needs a least fall time under that.
         controller.JumpValues.HardFallMinTime = 0.35f;
         go.AddComponent<PlayerInput>();
@@ -404,18 +416,20 @@ public static class Scenes
         Animator anim = model.gameObject.AddComponent<Animator>();
         foreach (string s in new[] { "Idle", "Jump", "Fall", "Bump", "Lever", "LedgeHold", "Death" }) anim.AddState(s, 0.5f);
         anim.AddState("Land", 0.2f, Clip(null, "ResetAnimationFreezes"));
+        anim.AddState("LedgeUnable", 0.5f, Clip(null, "ResetAnimationFreezes"));
         anim.AddState("LedgeClimb", 0.5f, Clip(null, "DispatchLedgeClimbTeleport DispatchLedgeClimbEnd"));
         anim.AddState("LedgeDown", 0.5f, Clip("DispatchLedgeDownTeleport", "DispatchLedgeDownEnd"));
         anim.AddTransition("Any State", "Jump", boolName: "isJumping");
         anim.AddTransition("Any State", "Fall", boolName: "isFalling");
         anim.AddTransition("Any State", "Death", "die");
-        foreach (string from in new[] { "Jump", "Fall" })
-        {
-            anim.AddTransition(from, "LedgeHold", boolName: "isOnLedgeHold");
-            anim.AddTransition(from, "Land", boolName: "isOnGround");
-        }
+        // A ledge is grabbed from any state, a rope's climb in Idle included, but a refused climb
+        // plays out before the hold goes on.
+        foreach (string from in new[] { "Idle", "Jump", "Fall", "Bump", "Lever", "Land" }) anim.AddTransition(from, "LedgeHold", boolName: "isOnLedgeHold");
+        foreach (string from in new[] { "Jump", "Fall" }) anim.AddTransition(from, "Land", boolName: "isOnGround");
         anim.AddTransition("Land", "Idle", atEnd: true);
         anim.AddTransition("LedgeHold", "LedgeClimb", boolName: "isOnLedgeClimb");
+        anim.AddTransition("LedgeHold", "LedgeUnable", "ledgeUnable");
+        anim.AddTransition("LedgeUnable", "LedgeHold", atEnd: true);
         anim.AddTransition("LedgeClimb", "Idle", atEnd: true);
         anim.AddTransition("LedgeDown", "LedgeHold", atEnd: true);
         foreach (string from in new[] { "Idle", "Bump" }) anim.AddTransition(from, "LedgeDown", boolName: "isOnLedgeDown");
@@ -452,8 +466,8 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A barricade prefab: its solid collider first, then its model, then its dust particles. Its
-    /// kinematic body lets a door's trigger meet it.
+    /// A barricade prefab: its solid collider first, tagged so that planks it stands on break,
+    /// then its model, then its dust particles. Its kinematic body lets a door's trigger meet it.
     /// </summary>
     public static GameObject Barricade(string name, float size)
     {
@@ -465,7 +479,7 @@ public static class Scenes
         BoxCollider trigger = go.AddComponent<BoxCollider>();
         trigger.isTrigger = true;
         trigger.size = new Vector3(1.75f, size + 1, 1);
-        Obj("Collider", go.transform, LayerHelper.DynamicEnvironment).AddComponent<BoxCollider>().size = new Vector3(0.75f, size, 1);
+        Obj("Collider", go.transform, LayerHelper.DynamicEnvironment, TagHelper.Barricade).AddComponent<BoxCollider>().size = new Vector3(0.75f, size, 1);
         Animator anim = Anim(Obj("Model", go.transform), "Form", "Loop", "Destroy");
         anim.AddTransition("Form", "Loop", atEnd: true);
         anim.AddTransition("Any State", "Destroy", "destroy");

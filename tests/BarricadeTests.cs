@@ -10,7 +10,7 @@ public class BarricadeTests
     [Fact]
     public void PlacesABarricadeAheadAndInteractBreaksIt()
     {
-        PlayerControllerv1 p = Lab.NewGame();
+        PlayerControllerv1 p = Lab.NewGame(() => Scenes.Box("Top", Scenes.Obj("Planks").AddComponent<BreakableParent>().transform, -1.5f, 0.3f, 2, 0.6f, LayerHelper.Interactible, true).gameObject.AddComponent<BreakablePlatform>());
         float ahead = p.transform.Find("Model/UpperCheck").position.x + 0.4f;
         Lab.Hold(KeyCode.Q, 0.1f);
         GameObject b = Assert.Single(Placed);
@@ -28,6 +28,16 @@ public class BarricadeTests
         Assert.True(Lab.Posted("BarricadeBreak2"));
         Assert.NotNull(b);
         Play.For(1.2f);
+        Assert.True(b == null);
+
+        // One set on the planks behind breaks them, and itself with them.
+        Lab.Hold(KeyCode.LeftArrow, 0.02f);
+        Play.For(0.3f);
+        Lab.Hold(KeyCode.Q, 0.1f);
+        b = Assert.Single(Placed);
+        Play.For(1);
+        Assert.True(Lab.Posted("Break"));
+        Assert.Empty(Placed);
         Assert.True(b == null);
         Assert.Empty(EngineLoop.errors);
     }

@@ -13,7 +13,11 @@ public class ClimbAndPullPushTests
     public void ClimbsARopeUpAndDownAndLetsGo()
     {
         PlayerControllerv1 p = Lab.NewGame();
-        EngineLoop.Build(() => Rope(-2));
+        EngineLoop.Build(() =>
+        {
+            Rope(-2);
+            Lab.Solid("Ledge", -1.52f, 4, 1, 2);
+        });
         Assert.True(Lab.HoldUntil(KeyCode.LeftArrow, () => p.ClimbTarget != null, 1));
         Input.PressKey(KeyCode.LeftControl);
         Play.For(0.2f);
@@ -42,6 +46,14 @@ public class ClimbAndPullPushTests
         Play.For(0.05f);
         Assert.True(p.IsFalling());
         Assert.True(Play.Until(p.IsOnGroundState, 2));
+
+        // Up the rope to the ledge beside it, and on up onto the ledge.
+        Input.PressKey(KeyCode.LeftControl);
+        Assert.True(Lab.HoldUntil(KeyCode.UpArrow, p.IsOnLedge, 3));
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Play.For(1);
+        Assert.True(p.IsOnGround());
+        Assert.Equal(5.62f, p.transform.position.y, 1);
         Assert.Empty(EngineLoop.errors);
     }
 

@@ -91,6 +91,14 @@ public class PauseMenuTests
 
         Play.Tap(KeyCode.RightArrow);
         Assert.False(hint.GetBool("Controller"));
+        // The stick's vertical shows the controller's hints; W, a key, does not.
+        Input.SetJoystickAxis("Y axis", 1);
+        Play.For(0.1f);
+        Input.SetJoystickAxis("Y axis", 0);
+        Assert.True(hint.GetBool("Controller"));
+        Play.Tap(KeyCode.UpArrow);
+        Play.Tap(KeyCode.W);
+        Assert.False(hint.GetBool("Controller"));
         GameSceneManager.instance.barricadeActive = false;
         Play.Tap(KeyCode.Escape);
         Play.Click("Controls");

@@ -106,11 +106,13 @@ public class PlayerMovementTests
         Assert.True(Play.Until(p.IsOnLedgeHold, 1));
         Assert.Equal(2.3f, p.transform.Find("Model/UpperCheck").position.y, 1);
         Lab.Hold(KeyCode.UpArrow, 0.1f);
+        Assert.Equal(roofed, p.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("LedgeUnable"));
         Play.For(1);
-        Animator anim = p.GetComponentInChildren<Animator>();
-        Assert.Equal(roofed, anim.GetBool("ledgeUnable"));
         Assert.Equal(roofed ? "OnLedge" : "OnGround", p.CurrentState.ToString());
         Assert.Equal(roofed, p.transform.position.y < 2.3f);
+        // The refusal's clip releases the input at its end, back in the hold.
+        Assert.Equal(roofed ? "LedgeHold" : "Idle", Lab.AnimState(p));
+        Assert.False(p.IsInputFreeze());
         Assert.Empty(EngineLoop.errors);
     }
 }

@@ -28,8 +28,6 @@ public class SlopeTests
         Assert.Equal(rise, (b.y - a.y) / (b.x - a.x), 2);
         Assert.Equal(new[] { PlayerControllerv1.MotorState.OnGround }, states);
 
-        // The side probes must reach the slope below the downhill side, as a level with steep slopes sets them.
-        p.SlopeValues.slopeCheckDistance = 1;
         p.transform.position = new Vector3(-3, 2.3f, 0);
         Assert.True(Play.Until(p.IsOnSlopeSliding, 1));
         Play.For(0.1f);
