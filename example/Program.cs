@@ -87,28 +87,27 @@ public static class Program
     // Clicks the active button of that name, as the pointer or the submit key would.
     static void Click(string name)
     {
-        GameObject go = GameObject.Find(name);
-        Button button = go == null ? null : go.GetComponent<Button>();
-        if (button == null || !button.interactable)
-        {
-            Say("no button to click: " + name);
-            return;
-        }
-        try { button.onClick.Invoke(); }
-        catch (Exception e) { EngineLoop.errors.Add(e); Say("log: Error: " + e); }
+        Use<Button>(name, "no button to click: ", button => button.onClick.Invoke());
     }
 
     // Chooses that item of the active dropdown of that name as a player would: onValueChanged runs.
     static void Select(string name, int index)
     {
+        Use<Dropdown>(name, "no dropdown to choose from: ", drop => drop.value = index);
+    }
+
+    // Does use on the active control of that name, or says none and that name; an error thrown is a
+    // script error.
+    static void Use<T>(string name, string none, Action<T> use) where T : Selectable
+    {
         GameObject go = GameObject.Find(name);
-        Dropdown drop = go == null ? null : go.GetComponent<Dropdown>();
-        if (drop == null || !drop.interactable)
+        T control = go == null ? null : go.GetComponent<T>();
+        if (control == null || !control.interactable)
         {
-            Say("no dropdown to choose from: " + name);
+            Say(none + name);
             return;
         }
-        try { drop.value = index; }
+        try { use(control); }
         catch (Exception e) { EngineLoop.errors.Add(e); Say("log: Error: " + e); }
     }
 

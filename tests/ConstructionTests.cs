@@ -12,9 +12,7 @@ public class ConstructionTests
         Play.NewGame();
         PlayerControllerv1 player = GameSceneManager.instance.playerController;
         Pieces.PlayerAt(23.5f);
-        Input.PressKey(KeyCode.RightArrow);
-        Play.For(0.15f);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.Hold(KeyCode.RightArrow, 0.15f);
         Play.For(0.3f);
         Input.PressKey(KeyCode.LeftControl);
         Play.For(0.3f);

@@ -13,9 +13,7 @@ public class DialogueTests
     // Walks right from the start until the first dialogue's trigger has fired.
     static void IntoFirstDialogue()
     {
-        Input.PressKey(KeyCode.RightArrow);
-        Play.Until(() => Posted("PostEvent Play_c1d0 on Player") > 0);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.HoldUntil(KeyCode.RightArrow, () => Posted("PostEvent Play_c1d0 on Player") > 0, 10);
     }
 
     [Fact]

@@ -44,9 +44,7 @@ public class EndingTests
         credits.StartCredits();
         Play.For(10f / 60);
         Assert.Equal(0.6f, credits.transform.position.y, 3);
-        Input.PressKey(KeyCode.Space);
-        Play.For(10f / 60);
-        Input.ReleaseKey(KeyCode.Space);
+        Lab.Hold(KeyCode.Space, 10f / 60);
         Assert.Equal(3.6f, credits.transform.position.y, 3);
         Assert.DoesNotContain("PostEvent Stop_Chapter4Final on StaticSceneManager", AkSoundEngine.log);
 

@@ -107,9 +107,7 @@ public class InteractionTests
             crystal.particle = Scenes.Obj("Siphon", crystal.transform).AddComponent<ParticleSystem>();
             crystal.particle.Play();
         });
-        Input.PressKey(KeyCode.RightArrow);
-        Play.Until(() => GameSceneManager.instance.playerController.transform.position.x > 5.4f, 3);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.HoldUntil(KeyCode.RightArrow, () => GameSceneManager.instance.playerController.transform.position.x > 5.4f, 3);
         Assert.Equal(new[] { "ACHIEVEMENT_1_3" }, SteamworksManager.instance.achievements);
         Assert.False(achievement.gameObject.activeSelf);
 

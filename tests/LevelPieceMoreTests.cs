@@ -444,9 +444,7 @@ public class LevelPieceMoreTests
         {
             Input.PressKey(run);
             Play.For(0.4f);
-            Input.PressKey(KeyCode.Space);
-            Play.For(0.1f);
-            Input.ReleaseKey(KeyCode.Space);
+            Lab.Hold(KeyCode.Space, 0.1f);
             Assert.True(Play.Until(() => Lab.AnimState(player) == "Land", 2));
             Input.ReleaseKey(run);
             Vector3 at = player.transform.position;

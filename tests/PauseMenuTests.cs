@@ -11,9 +11,7 @@ public class PauseMenuTests
     {
         Play.Fresh();
         Play.NewGame();
-        Input.PressKey(KeyCode.RightArrow);
-        Play.Until(() => DialogueManager.instance.isDialogueActive);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.HoldUntil(KeyCode.RightArrow, () => DialogueManager.instance.isDialogueActive, 10);
         Play.For(0.5f);
     }
 

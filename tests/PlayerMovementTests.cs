@@ -81,9 +81,7 @@ public class PlayerMovementTests
         Input.ReleaseKey(toWall);
         Assert.True(Play.Until(p.IsOnWallSliding, 1));
         Play.For(wait);
-        Input.PressKey(KeyCode.Space);
-        Assert.True(Play.Until(p.IsJumping, 0.2f));
-        Input.ReleaseKey(KeyCode.Space);
+        Assert.True(Lab.HoldUntil(KeyCode.Space, p.IsJumping, 0.2f));
         Assert.Equal(away, Math.Sign(Math.Round(p.GetVelocity().x, 3)));
         Assert.Equal(away != 0, Lab.Posted("WallJump"));
         if (away != 0) Assert.Equal(away < 0, p.FacingLeft);

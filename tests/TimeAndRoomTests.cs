@@ -10,13 +10,6 @@ public class TimeAndRoomTests
         return string.Join(",", rooms.Where(r => r != null && r.activeSelf).Select(r => r.name));
     }
 
-    static void Hold(KeyCode key, float seconds)
-    {
-        Input.PressKey(key);
-        Play.For(seconds);
-        Input.ReleaseKey(key);
-    }
-
     [Fact]
     public void WalkingBetweenRoomsShowsOnlyTheirRoomsInBothScenes()
     {
@@ -25,17 +18,13 @@ public class TimeAndRoomTests
         GameSceneManager scene = GameSceneManager.instance;
         Transform player = scene.playerController.transform;
         Pieces.PlayerAt(17);
-        Input.PressKey(KeyCode.RightArrow);
-        Play.Until(() => player.position.x > 23, 3);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.HoldUntil(KeyCode.RightArrow, () => player.position.x > 23, 3);
         Play.For(0.3f);
         Assert.Equal(2, scene.activeRooms);
         Assert.Equal("Room1", Shown(scene.roomList));
         Assert.Equal("Room1 Backdrop", Shown(StaticSceneManager.instance.roomList));
 
-        Input.PressKey(KeyCode.LeftArrow);
-        Play.Until(() => player.position.x < 18, 3);
-        Input.ReleaseKey(KeyCode.LeftArrow);
+        Lab.HoldUntil(KeyCode.LeftArrow, () => player.position.x < 18, 3);
         Play.For(0.3f);
         Assert.Equal(3, scene.activeRooms);
         Assert.Equal("Room0,Room1", Shown(scene.roomList));
@@ -53,27 +42,21 @@ public class TimeAndRoomTests
         GameSceneManager scene = GameSceneManager.instance;
         scene.roomList.Add(null);
         Pieces.PlayerAt(20.5f);
-        Input.PressKey(KeyCode.RightArrow);
-        Play.Until(() => scene.activeRooms == 2, 2);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.HoldUntil(KeyCode.RightArrow, () => scene.activeRooms == 2, 2);
         Play.For(0.5f);
-        Hold(KeyCode.F, 0.2f);
+        Lab.Hold(KeyCode.F, 0.2f);
         Transform form = scene.GetActivePlayerController().transform;
         Assert.Equal("MagicalForm", form.name);
-        Input.PressKey(KeyCode.LeftArrow);
-        Play.Until(() => form.position.x < 18.5f, 3);
-        Input.ReleaseKey(KeyCode.LeftArrow);
+        Lab.HoldUntil(KeyCode.LeftArrow, () => form.position.x < 18.5f, 3);
         Play.For(0.2f);
         Assert.Equal(3, scene.activeRooms);
         Assert.Equal("Room0,Room1", Shown(scene.roomList));
         Assert.Equal("Room0 Backdrop,Room1 Backdrop", Shown(StaticSceneManager.instance.roomList));
         // Back into room 1's handler: the body's mask again, with room 0 still previewed.
-        Input.PressKey(KeyCode.RightArrow);
-        Assert.True(Play.Until(() => scene.activeRooms == 2, 3));
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Assert.True(Lab.HoldUntil(KeyCode.RightArrow, () => scene.activeRooms == 2, 3));
         Assert.Equal("Room0,Room1", Shown(scene.roomList));
 
-        Hold(KeyCode.F, 0.2f);
+        Lab.Hold(KeyCode.F, 0.2f);
         Assert.Equal("Player", scene.GetActivePlayerController().name);
         Assert.Equal(2, scene.activeRooms);
         Assert.Equal("Room1", Shown(scene.roomList));
@@ -107,9 +90,7 @@ public class TimeAndRoomTests
             exit.events.Add(Pieces.Listen(() => bridge.CancelTimerWithTag("door")));
         });
         Pieces.PlayerAt(4);
-        Input.PressKey(KeyCode.RightArrow);
-        Play.For(0.4f);
-        Input.ReleaseKey(KeyCode.RightArrow);
+        Lab.Hold(KeyCode.RightArrow, 0.4f);
         Assert.True(body.transform.position.x > 5.6f);
         Play.For(1);
         Assert.Equal(new[] { "bell" }, fired);
