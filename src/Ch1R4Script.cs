@@ -5,8 +5,8 @@ public class Ch1R4Script : MonoBehaviour
     private   PlayerControllerv1 _controller;
 
     /// <summary>
-    /// Only colliders carrying a PlayerControllerv1 are remembered; the stay and exit handlers use
-    /// the last one stored.
+    /// Only colliders carrying a PlayerControllerv1 are remembered and handled; the stay and exit
+    /// handlers use the last one stored.
     /// </summary>
     public void OnTriggerEnter(Collider col)
     {
@@ -18,13 +18,18 @@ public class Ch1R4Script : MonoBehaviour
 
     public void OnTriggerStay(Collider col)
     {
-        // Any collider staying in the trigger freezes the stored player's input every physics
-        // step, and before a player has entered the field is still null.
-        _controller.FreezeInput = true;
+        // The player staying in the trigger has their input frozen every physics step.
+        if (col.GetComponent<PlayerControllerv1>() != null)
+        {
+            _controller.FreezeInput = true;
+        }
     }
 
     public void OnTriggerExit(Collider col)
     {
-        _controller.FreezeInput = false;
+        if (col.GetComponent<PlayerControllerv1>() != null)
+        {
+            _controller.FreezeInput = false;
+        }
     }
 }

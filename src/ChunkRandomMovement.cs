@@ -3,6 +3,7 @@ using UnityEngine;
 public class ChunkRandomMovement : MonoBehaviour 
 {
     public float randDistance;
+    private MiniTimer moveTimer;
 
     public void StartRandomMove() 
     {
@@ -10,7 +11,7 @@ public class ChunkRandomMovement : MonoBehaviour
         // returns the chunk there.
         var startLoc = transform.position.x;
 
-        TimeManager.instance.StartTimer(0.1f, delegate () {
+        moveTimer = TimeManager.instance.StartTimer(0.1f, delegate () {
             // For example, randDistance 0.5 keeps x within startLoc ± 0.5.
             var randXMove = Random.Range(-randDistance, randDistance);
             transform.position = new Vector3(startLoc + randXMove, transform.position.y, transform.position.z);
@@ -25,9 +26,8 @@ public class ChunkRandomMovement : MonoBehaviour
 
     void OnDisable() 
     {
-        // The tag is shared, so this cancels every ChunkRandomMovement timer, not only this
-        // object's.
-        TimeManager.instance.CancelTimerWithTag("ChunkRandomMovement");
+        // Only this chunk's timer is cancelled; the other chunks keep moving.
+        TimeManager.instance.CancelTimer(moveTimer);
     }
     
 }

@@ -54,12 +54,12 @@ public class CrystalEmission : MonoBehaviour
 			if (t * t * t < time)
 			{
 				float @float = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
-				light.intensity = t * t * t / time * (maxLight - minLight);
+				light.intensity = minLight + t * t * t / time * (maxLight - minLight);
 				rend.material.SetFloat("_EmissionColor", @float);
 				return;
 			}
 			rend.material.SetFloat("_EmissionColor", randomMaxEmission);
-			light.intensity = t * t * t / time * (maxLight - minLight);
+			light.intensity = minLight + t * t * t / time * (maxLight - minLight);
 			increasing = false;
 			return;
 		}
@@ -68,19 +68,19 @@ public class CrystalEmission : MonoBehaviour
 		if (t * t * t > 0f)
 		{
 			float float2 = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
-			light.intensity = t * t * t / time * (maxLight - minLight);
+			light.intensity = minLight + t * t * t / time * (maxLight - minLight);
 			rend.material.SetFloat("_EmissionColor", float2);
 		}
 		else if (t * t * t < waitTime)
 		{
 			rend.material.SetFloat("_EmissionColor", minEmission);
-			light.intensity = t * t * t / time * (maxLight - minLight);
+			light.intensity = minLight;
 			timerStarted = false;
 		}
 		else
 		{
 			rend.material.SetFloat("_EmissionColor", minEmission);
-			light.intensity = t * t * t / time * (maxLight - minLight);
+			light.intensity = minLight;
 		}
 	}
 }

@@ -130,7 +130,7 @@ public class DialogueManager : MonoBehaviour
                 a.text = n.InnerText;
 
                 n = n.NextSibling;
-                a.time = float.Parse(n.InnerText);
+                a.time = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
                 n = n.NextSibling;
                 if (n != null)

@@ -17,7 +17,7 @@ public class GameManager : MonoBehaviour
 
     public bool useSimpleDebugCamera = false;
     CheckpointData checkpoint;
-    ExtrasData extras;
+    ExtrasData extras = new ExtrasData();
     [HideInInspector, SerializeField] List<DynamicSaveData> dynamicSaveData;
     string checkpointSavePath, dynamicObjectSavePath, extrasSavePath;
     int targetScene = 0;

@@ -33,10 +33,11 @@ public class SingleTriggerEventHandler : MonoBehaviour
                     TimeManager.instance.StartTimer(delay, delegate { m_event.Invoke(); }, tag);
                 }
                 
-                // Emptying the list means later entries find no match.
+                // Emptying the list means later entries find no match, so the walk ends here.
                 if (disableAfterUse)
                 {
                     gameObjects = new List<GameObject>();
+                    break;
                 }
             }
         }

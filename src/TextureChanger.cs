@@ -29,9 +29,10 @@ public class TextureChanger : MonoBehaviour
         // Fetched again here because this can run before OnEnable has set the field.
         textureDrop = GetComponent<Dropdown>();
         textureDrop.ClearOptions();
-        // Only the labels are rebuilt; the stored selection index is kept and must still line up
-        // with the new list.
+        // Clearing the options resets the selection, so the stored one is shown again with the
+        // new labels.
         textureDrop.AddOptions(OptionsManager.instance.GetTextureString());
+        textureDrop.value = OptionsManager.instance.GetSelectedTexture();
     }
 
     public void ValueChanged()

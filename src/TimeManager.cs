@@ -60,14 +60,6 @@ public class TimeManager : MonoBehaviour
         return Mathf.RoundToInt(GetFrameCount(time));
     }
 
-    // Use this for initialization
-    void Start()
-    {
-        // Recreates both lists, so any timer registered before this Start runs is dropped.
-        sceneTimers = new List<MiniTimer>();
-        globalTimers = new List<MiniTimer>();
-    }
-
     /// <summary>
     /// Time only advances in FixedUpdate, so timers follow physics time rather than frame time.
     /// </summary>

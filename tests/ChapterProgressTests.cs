@@ -1,3 +1,5 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,5 +22,16 @@ public class ChapterProgressTests
         gm.SetMaxScene(4);
         gm.SetMaxScene(3);
         Assert.Equal(4, gm.GetMaxScene());
+    }
+
+    [Fact]
+    public void WithSavesOffTheReachedChapterIsKeptInPlay()
+    {
+        Play.Fresh();
+        EngineLoop.RegisterScene(0, "MainMenu", () => { Scenes.MainMenu(); GameObject.Find("GameManager").GetComponent<GameManager>().gameSavesEnabled = false; });
+        SceneManager.LoadScene(0);
+        Play.For(0.1f);
+        GameManager.Instance.SetMaxScene(3);
+        Assert.Equal(3, GameManager.Instance.GetMaxScene());
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -34,6 +37,26 @@ public class DialogueTests
         Assert.False(Subtitle.gameObject.activeSelf);
         Assert.False(DialogueManager.instance.isDialogueActive);
         Assert.Empty(EngineLoop.errors);
+    }
+
+    [Fact]
+    public void VerseTimesReadTheSameOnASystemWithADecimalComma()
+    {
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "en", "Dialogues9-en.xml"),
+            "<Dialogues><Dialogue><Verse><Text>Quick</Text><Time>0.5</Time></Verse><Verse><Text>Then</Text><Time>1</Time></Verse></Dialogue></Dialogues>");
+        CultureInfo system = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Lab.NewGame(() => GameObject.Find("DialogueManager").GetComponent<DialogueManager>().fileName = "Dialogues9");
+            DialogueManager.instance.ShowDialogue(0);
+            Play.For(0.7f);
+            Assert.Equal("Then", Subtitle.text.text);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = system;
+        }
     }
 
     [Fact]

@@ -408,6 +408,23 @@ public class LevelPieceMoreTests
         Assert.Empty(EngineLoop.errors);
     }
 
+    [Fact]
+    public void OnlyThePlayerInTheFieldIsFrozenAndLeavingFreesThemWhateverStaysInside()
+    {
+        PlayerControllerv1 player = Lab.NewGame(() =>
+        {
+            Scenes.Box("Field", null, 4, 1, 2, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<Ch1R4Script>();
+            Scenes.Box("Crate", null, 4, 1.8f, 0.4f, 0.4f, LayerHelper.DynamicEnvironment).gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        });
+        Play.For(0.2f);
+        Assert.Empty(EngineLoop.errors);
+        Assert.True(Lab.HoldUntil(KeyCode.RightArrow, () => player.FreezeInput, 2));
+        Pieces.PlayerAt(7);
+        Play.For(0.2f);
+        Assert.False(player.FreezeInput);
+        Assert.Empty(EngineLoop.errors);
+    }
+
     // The landing clip's events: dust at both feet as it starts, the freezes released as it ends.
     class LandClip : StateMachineBehaviour
     {

@@ -108,14 +108,18 @@ public class TimeAndRoomTests
     {
         Play.Fresh();
         TimeManager time = null;
+        List<string> done = new List<string>();
         EngineLoop.Build(() => time = Scenes.Obj("TimeManager").AddComponent<TimeManager>());
+        // As another object's Awake does, before this one's Start.
+        TimeManager.instance.StartTimer(0.01f, () => done.Add("early"));
         Play.For(0.05f);
+        Assert.Equal(new[] { "early" }, done);
         Assert.Equal(3, TimeManager.GetFrameCount(0.05f));
         Assert.Equal(5, TimeManager.GetFrameCount(0.1f));
         Assert.Equal(1, TimeManager.GetProjectFrameCount(0.02f));
 
         int updates = 0;
-        List<string> done = new List<string>();
+        done.Clear();
         time.StartTimer(0.1f, 0.1f, () => updates++, () => done.Add("delayed"));
         Play.For(0.08f);
         Assert.Equal(0, updates);

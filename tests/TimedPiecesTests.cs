@@ -76,4 +76,31 @@ public class TimedPiecesTests
         Assert.Equal(1, rung);
         Assert.Empty(EngineLoop.errors);
     }
+
+    // A used-up trigger fires once, whichever of its objects enters it.
+    [Fact]
+    public void UsedUpSingleTriggerFiresOnceForAnyOfItsObjects()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        GameObject body = GameSceneManager.instance.playerController.gameObject;
+        int rung = 0;
+        EngineLoop.Build(() =>
+        {
+            SingleTriggerEventHandler bell = Scenes.Box("Bell", null, 3, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<SingleTriggerEventHandler>();
+            bell.gameObjects = new System.Collections.Generic.List<GameObject> { Scenes.Obj("Other"), body };
+            bell.disableAfterUse = true;
+            bell.tag = string.Empty;
+            bell.m_event = Pieces.Listen(() => rung++);
+        });
+        for (int i = 0; i < 2; i++)
+        {
+            Pieces.PlayerAt(3);
+            Play.For(0.2f);
+            Pieces.PlayerAt(6);
+            Play.For(0.2f);
+        }
+        Assert.Equal(1, rung);
+        Assert.Empty(EngineLoop.errors);
+    }
 }
