@@ -186,6 +186,7 @@ public class PullPushable : PlayerKiller
                     AkSoundEngine.PostEvent(soundMaterial + "OnFloor", gameObject);
                 }
                 isBelowOccupied = true; //lezy na czyms
+                if (ppBelow != null) ppBelow.isTopOccupied = false; // the old support is freed; set again below if it is still the one
                 ppBelow = midTouch.GetComponent<PullPushable>(); //czy to moze okazac sie klockiem ? 
                 if (ppBelow != null)
                 {
@@ -219,14 +220,6 @@ public class PullPushable : PlayerKiller
                         float oldEulerAngle = MathUtils.FixEulerAngle(midTouch.transform.eulerAngles.z); //Rotacja tego obiektu na ktorym stoimy
                         float newEulerAngle = MathUtils.FixEulerAngle(_rb.transform.eulerAngles.z); // Rotacja naszego obiektu (klocka)
 
-                        float rotationModifier = 1; //jak bardzo ma sie obrocic klocek, zaczyna sie od jednego bo zwykle o nie obracamy
-                        // When one angle lies near 360 and the other near 0, the correction
-                        // direction is flipped so the turn does not go the long way round.
-                        if (oldEulerAngle >= 270 && newEulerAngle < 90 || oldEulerAngle < 90 && newEulerAngle > 270)
-                        {
-                            rotationModifier = -1; // jezeli obiekt na ktorym stoimy jest w przeciwnym kierunku to trzeba klocek rotate w przeciwnym kierunku
-                        }
-
                         // Both angles are reduced to 0..90 so only the offset from the nearest
                         // quarter turn matters; e.g. support at 100 gives 10, block at 185 gives
                         // 5, so the block turns by +5.
@@ -241,17 +234,17 @@ public class PullPushable : PlayerKiller
                         {
                             if (additionAngle > 0)
                             {
-                                additionAngle -= 90 * rotationModifier; // to obrot takowy by mial sens i byl jak najmniejszy
+                                additionAngle -= 90; // to obrot takowy by mial sens i byl jak najmniejszy
                             }
                             else
                             {
-                                additionAngle += 90 * rotationModifier;
+                                additionAngle += 90;
                             }
                         }
 
 
                
-                        _rb.transform.eulerAngles = new Vector3(_rb.transform.eulerAngles.x, _rb.transform.eulerAngles.y, MathUtils.FixEulerAngle(_rb.transform.eulerAngles.z) + additionAngle); //i dodajemy to nasze bledne zwrocenie kata ktory uwglednia rotation modifiera, czasem trzeba zrotac w lewo, czasem w prawo
+                        _rb.transform.eulerAngles = new Vector3(_rb.transform.eulerAngles.x, _rb.transform.eulerAngles.y, MathUtils.FixEulerAngle(_rb.transform.eulerAngles.z) + additionAngle); //i dodajemy to nasze zwrocenie kata, czasem trzeba zrotac w lewo, czasem w prawo
 
                         // If the base is less than 0.1 above the hit point it is lifted to exactly
                         // 0.1 above it, e.g. a gap of 0.04 gives a lift of 0.06, so the stacked
@@ -497,10 +490,10 @@ public class PullPushable : PlayerKiller
                     _movingPlatform = rayCast.collider.gameObject.GetComponent<DynamicObjectTracker>();
                     if (_movingPlatform != null && rayCast.collider.gameObject.GetComponent<SFElevator>() != null) 
                     {//Sprawdza kardynalnie czy to byl elevator z ktorego sie ruszamy, wiec nie ma sensu by ten skrypt sie pojawial gdzie indziej
-                        // Carried by the elevator's displacement unless the player is beside the
-                        // block while not on ground, ledge or wall.
+                        // Carried by the elevator's displacement unless the known player is beside
+                        // the block while not on ground, ledge or wall.
                         if (!(Physics.CheckBox(_col.bounds.center, new Vector3(_col.bounds.extents.x + 0.3f, _col.bounds.extents.y, _col.bounds.extents.z), Quaternion.identity, LayerMask.GetMask(LayerHelper.Player), QueryTriggerInteraction.Ignore) // sprawdza czy gracz jest przy obiekcie
-                            && !_controller.IsOnGround() && !_controller.IsOnLedge() && !_controller.IsOnWall())) //sprawdza czy gracz nie stoi na ziemi, krawedzi ani scianie
+                            && _controller != null && !_controller.IsOnGround() && !_controller.IsOnLedge() && !_controller.IsOnWall())) //sprawdza czy gracz nie stoi na ziemi, krawedzi ani scianie
                         {
                             transform.position += _movingPlatform.displacement;
                         }

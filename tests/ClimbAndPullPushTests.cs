@@ -161,4 +161,30 @@ public class ClimbAndPullPushTests
         Assert.True(p.GetComponentInChildren<Animator>().GetBool("interactFail"));
         Input.ReleaseKey(KeyCode.LeftControl);
     }
+
+    // A block at 10 degrees on a support at 350 turns the short way (by -20) to match it; a block
+    // set straight down off the stone, with no step in the air, leaves the stone free to push.
+    [Fact]
+    public void StackedBlockTurnsTheShortWayAndFreesTheOneBelowWhenMovedOff()
+    {
+        Lab.NewGame();
+        Transform stone = GameObject.Find("Stone").transform, top = null, turned = null;
+        EngineLoop.Build(() =>
+        {
+            Scenes.Pushable<PullPushableStone>("Support", null, 27, 0.6f).transform.eulerAngles = new Vector3(0, 0, 350);
+            turned = Scenes.Pushable<PullPushableStone>("Turned", null, 27, 1.8f).transform;
+            turned.eulerAngles = new Vector3(0, 0, 10);
+            top = Scenes.Pushable<PullPushableStone>("Top", null, stone.position.x, stone.position.y + 1.05f).transform;
+        });
+        Play.For(0.5f);
+        Assert.Equal(350, turned.eulerAngles.z, 1);
+        top.position = new Vector3(32, 0.55f, 0);
+        Play.For(0.1f);
+        Lab.Grab(stone.position.x, -2.5f);
+        float x = stone.position.x;
+        Lab.Hold(KeyCode.RightArrow, 0.5f);
+        Assert.True(stone.position.x > x + 0.7f);
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Assert.Empty(EngineLoop.errors);
+    }
 }

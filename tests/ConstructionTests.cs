@@ -145,6 +145,34 @@ public class ConstructionTests
         Assert.Empty(EngineLoop.errors);
     }
 
+    // A block that cannot be moved (no trigger, so no controller known) rides the elevator with the
+    // player beside it.
+    [Fact]
+    public void ElevatorCarriesAnInactiveBlockBesideThePlayer()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        SFLever lever = null;
+        PullPushable block = null;
+        EngineLoop.Build(() =>
+        {
+            lever = Pieces.Lever("Lever", 2);
+            GameObject box = Scenes.Box("Elevator", null, 0, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
+            box.AddComponent<DynamicObjectTracker>();
+            SFElevator elevator = Pieces.Construct<SFElevator>(box, 2);
+            elevator.floors[1].position = new Vector3(0, 3, 0);
+            elevator.speed = 2;
+            Pieces.Follow(elevator, lever);
+            block = Scenes.Pushable<PullPushableStone>("Crate", null, 0.85f, 0.5f);
+            block.active = false;
+        });
+        Play.For(0.1f);
+        lever.IncLever();
+        Play.For(2);
+        Assert.Equal(3.5f, block.transform.position.y, 1);
+        Assert.Empty(EngineLoop.errors);
+    }
+
     [Fact]
     public void PressurePlateRunsPistonsThatCarryThePlayerAndReturnWhenReleased()
     {
