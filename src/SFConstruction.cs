@@ -37,7 +37,7 @@ public class SFConstruction : MonoBehaviour
 	public bool constructSaved;
 
 	public bool disabledByLinkedConstruction;
-    private List<SFConstruction> disableByLinkList;
+    private List<SFConstruction> disableByLinkList = new List<SFConstruction>();
 
     protected virtual void Reset()
     {
@@ -59,10 +59,6 @@ public class SFConstruction : MonoBehaviour
 		// State ids are 1-based, so callback index is id minus one; a currentState of 0 or above
 		// the callback count throws here.
 		stateCallbacks[currentState - 1].Invoke();
-
-        // Created after the callback runs, so a callback that calls AddDisabler during Start would
-        // hit a null list.
-        disableByLinkList = new List<SFConstruction>();
     }
 	
 	// Update is called once per frame

@@ -18,6 +18,7 @@ public class SFElevator : SFConstruction
     private float currentTime;
 
     private MiniTimer floorTimer;
+    private MiniTimer loopStartTimer;
 
     private Vector3 horizontalDirection;
     private Vector3 verticalDirection;
@@ -132,8 +133,7 @@ public class SFElevator : SFConstruction
             {
                 // We have to stop because something is in our way so leave the current transition
                 StopElevator();
-                // Whichever check runs last in the frame decides this flag when the elevator moves
-                // on both axes.
+                // On a diagonal move the horizontal check below leaves this flag set.
                 stoppedByObstruction = true;
             }
             else
@@ -153,7 +153,7 @@ public class SFElevator : SFConstruction
                 StopElevator();
                 stoppedByObstruction = true;
             }
-            else
+            else if (verticalDirection == Vector3.zero)
             {
                 // now we know there is no obstruction so we want to reset the stopper to false
                 stoppedByObstruction = false;
@@ -225,7 +225,7 @@ public class SFElevator : SFConstruction
         // The extra 0.05 seconds lets the lerp reach t = 1 before the timer ends.
         floorTimer = TimeManager.instance.StartTimer(travelTime+0.05f, initialDelay, OnTimerUpdate, OnTimerComplete, false);
 
-        TimeManager.instance.StartTimer(initialDelay, () => {
+        loopStartTimer = TimeManager.instance.StartTimer(initialDelay, () => {
         // The loop sound starts only if no obstruction has been hit by the time the delay ends.
         if (!stoppedByObstruction)
         {
@@ -245,6 +245,7 @@ public class SFElevator : SFConstruction
         if (isMoving && floorTimer != null)
         {
             TimeManager.instance.CancelTimer(floorTimer);
+            TimeManager.instance.CancelTimer(loopStartTimer);
             OnTimerComplete();
         }
     }

@@ -27,6 +27,7 @@ public class SFMovingPlatform : SFConstruction
     public Quaternion savedRotation;
 
     private MiniTimer floorTimer;
+    private MiniTimer loopStartTimer;
 
     private Vector3 horizontalDirection;
     private Vector3 verticalDirection;
@@ -172,7 +173,7 @@ public class SFMovingPlatform : SFConstruction
             floorTimer = TimeManager.instance.StartTimer(travelTime + 0.05f, OnTimerUpdate, () => OnTimerComplete(false), false);
         }
 
-        TimeManager.instance.StartTimer(initialDelay, () => {
+        loopStartTimer = TimeManager.instance.StartTimer(initialDelay, () => {
             DispatchAkEvent("ElevatorLoopStart");
         }, false);
 
@@ -191,7 +192,7 @@ public class SFMovingPlatform : SFConstruction
         // No start delay on the way back, and completion is flagged as a return so the cycle ends
         // there.
         floorTimer = TimeManager.instance.StartTimer(travelTime + 0.05f, OnTimerUpdate, ()=> OnTimerComplete(true), false);
-        TimeManager.instance.StartTimer(initialDelay, () => {
+        loopStartTimer = TimeManager.instance.StartTimer(initialDelay, () => {
             DispatchAkEvent("ElevatorLoopStart");
         }, false);
 
@@ -216,6 +217,7 @@ public class SFMovingPlatform : SFConstruction
 
             DispatchAkEvent("ElevatorLoopEnd");
             TimeManager.instance.CancelTimer(floorTimer);
+            TimeManager.instance.CancelTimer(loopStartTimer);
             SetStopped(true);
         }
     }

@@ -146,6 +146,104 @@ public class ConstructionTests
     }
 
     [Fact]
+    public void DoorOccupiedBeforeItsLeverStartsLocksTheLever()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        SFLever lever = null;
+        EngineLoop.Build(() =>
+        {
+            lever = Pieces.Lever("Lever", 2);
+            lever.gameObject.SetActive(false);
+            // The player stands in the doorway's trigger.
+            BoxCollider doorway = Scenes.Box("Door", null, 2, 1.5f, 0.5f, 3, LayerHelper.StaticEnvironment);
+            BoxCollider occupied = doorway.gameObject.AddComponent<BoxCollider>();
+            occupied.isTrigger = true;
+            occupied.size = new Vector3(5, 3, 1);
+            Pieces.Follow(Pieces.Construct<SFDoor>(doorway.gameObject, 2), lever);
+        });
+        Play.For(0.3f);
+        Assert.True(lever.disabledByLinkedConstruction);
+        lever.gameObject.SetActive(true);
+        Play.For(0.1f);
+        Assert.False(lever.IncLever());
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    static void NoLoopStartAfterLoopEnd(string on)
+    {
+        int end = AkSoundEngine.log.IndexOf("PostEvent ElevatorLoopEnd on " + on);
+        Assert.True(end >= 0);
+        Assert.DoesNotContain("PostEvent ElevatorLoopStart on " + on, AkSoundEngine.log.Skip(end));
+        AkSoundEngine.log.Clear();
+    }
+
+    [Fact]
+    public void ElevatorStoppedWithinItsDelayNeverStartsItsLoopSound()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        SFLever lever = null;
+        EngineLoop.Build(() =>
+        {
+            lever = Pieces.Lever("Lever", 2);
+            GameObject box = Scenes.Box("Elevator", null, 10, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
+            box.AddComponent<DynamicObjectTracker>();
+            SFElevator elevator = Pieces.Construct<SFElevator>(box, 2);
+            elevator.floors[1].position = new Vector3(3, 3, 0);
+            elevator.initialDelay = 0.5f;
+            Pieces.Follow(elevator, lever);
+        });
+        // Above the elevator: in the way of its rise only, not of its move to the right.
+        Transform crate = Scenes.Box("Crate", null, 10, 0.3f, 1, 0.5f, LayerHelper.Default).transform;
+        Play.For(0.1f);
+        AkSoundEngine.log.Clear();
+        lever.IncLever();
+        Play.For(1f);
+        NoLoopStartAfterLoopEnd("Elevator");
+
+        // The way clears before the delay ends.
+        lever.DecLever();
+        Play.For(1f);
+        AkSoundEngine.log.Clear();
+        lever.IncLever();
+        Play.For(0.2f);
+        crate.position = new Vector3(20, 5, 0);
+        Play.For(1f);
+        NoLoopStartAfterLoopEnd("Elevator");
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    [Fact]
+    public void PlatformStoppedWithinItsDelayNeverStartsItsLoopSound()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        SFLever lever = null;
+        EngineLoop.Build(() =>
+        {
+            lever = Pieces.Lever("Lever", 2);
+            SFMovingPlatformGroup group = Pieces.Construct<SFMovingPlatformGroup>(Scenes.Obj("Pistons"), 2);
+            group.passiveState = 1;
+            Pieces.Follow(group, lever);
+            GameObject box = Scenes.Box("Piston", group.transform, 10, 1, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
+            box.AddComponent<DynamicObjectTracker>();
+            SFMovingPlatform piston = Pieces.Construct<SFMovingPlatform>(box, 2);
+            piston.passiveState = 1;
+            piston.initialDelay = 0.5f;
+            piston.startPoint = new SFElevatorFloor(Vector3.zero);
+            piston.endPoint = new SFElevatorFloor(new Vector3(4, 0, 0));
+        });
+        Scenes.Box("Crate", null, 11.3f, 1, 0.4f, 0.4f, LayerHelper.Default);
+        Play.For(0.1f);
+        AkSoundEngine.log.Clear();
+        lever.IncLever();
+        Play.For(1f);
+        NoLoopStartAfterLoopEnd("Piston");
+        Assert.Empty(EngineLoop.errors);
+    }
+
+    [Fact]
     public void PressurePlateRunsPistonsThatCarryThePlayerAndReturnWhenReleased()
     {
         Play.Fresh();
