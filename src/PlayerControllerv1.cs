@@ -2043,14 +2043,14 @@ public class PlayerControllerv1 : MonoBehaviour {
 					_downVec = Vector3.zero;
                     bool turnLeft = FacingLeft;
                     // Climbing down an edge needs exactly one side probe on flat ground, within
-                    // 0.0005 of straight up. Both the hang spot and the spot after the drop must
-                    // be free.
-                    if (HasFlag(CollidedSurface.SlopeLeft) && !HasFlag(CollidedSurface.SlopeRight) && _colliderNormals[DirectionSlopeLeft].y >= 0.9995f) {
+                    // 0.0005 of straight up, of a box collider. Both the hang spot and the spot
+                    // after the drop must be free.
+                    if (HasFlag(CollidedSurface.SlopeLeft) && !HasFlag(CollidedSurface.SlopeRight) && _colliderNormals[DirectionSlopeLeft].y >= 0.9995f && _collidersAgainst[DirectionSlopeLeft] is BoxCollider) {
                         offsetVector = new Vector3(-0.18f, 0.63f, 0f);
 						_downVec = new Vector3(0.575f,-1.049f,0f);
                         cornerPos = GetClosestCornerTo(_collidersAgainst[DirectionSlopeLeft] as BoxCollider, transform.position);
                         turnLeft = true;
-                    }  else if (!HasFlag(CollidedSurface.SlopeLeft) && HasFlag(CollidedSurface.SlopeRight) && _colliderNormals[DirectionSlopeRight].y >= 0.9995f) {
+                    }  else if (!HasFlag(CollidedSurface.SlopeLeft) && HasFlag(CollidedSurface.SlopeRight) && _colliderNormals[DirectionSlopeRight].y >= 0.9995f && _collidersAgainst[DirectionSlopeRight] is BoxCollider) {
                         offsetVector = new Vector3(0.21f, 0.63f, 0f);
 						_downVec = new Vector3(-0.575f,-1.049f,0f);
                         cornerPos = GetClosestCornerTo(_collidersAgainst[DirectionSlopeRight] as BoxCollider, transform.position);

@@ -206,6 +206,7 @@ public class PlayerInput : MonoBehaviour
             else if (Mathf.Abs(Input.GetAxis("Controller Horizontal")) <= analogResetPressTreshold)
             {
                enterOnce = true;
+               analogPress = false;
             }
             else
             {

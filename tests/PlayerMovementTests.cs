@@ -113,4 +113,23 @@ public class PlayerMovementTests
         Assert.False(p.IsInputFreeze());
         Assert.Empty(EngineLoop.errors);
     }
+
+    // A stick pushed past 0.8 once and eased back, held, moves a three-state lever one notch.
+    [Fact]
+    public void OneStickPushMovesTheLeverOneNotch()
+    {
+        PlayerControllerv1 p = Lab.NewGame(() => GameObject.Find("Lever").GetComponent<SFLever>().SetStateListLength(3));
+        SFLever lever = GameObject.Find("Lever").GetComponent<SFLever>();
+        Pieces.PlayerAt(23.5f);
+        Lab.Hold(KeyCode.RightArrow, 0.15f);
+        Play.For(0.3f);
+        Input.PressKey(KeyCode.LeftControl);
+        Play.For(0.3f);
+        Assert.True(p.IsOnLever());
+        Input.SetJoystickAxis("X axis", 0.9f);
+        Play.For(1f / 60);
+        Input.SetJoystickAxis("X axis", 0.5f);
+        Play.For(0.5f);
+        Assert.Equal(2, lever.currentState);
+    }
 }

@@ -44,4 +44,30 @@ public class SlopeTests
         Assert.True(Lab.Posted("SlopeSlideEnd"));
         Assert.Empty(EngineLoop.errors);
     }
+
+    // Down at the edge of a high flat step climbs down to hang from a box's edge; a capsule's is not climbed.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ClimbsDownOnlyTheEdgeOfABox(bool box)
+    {
+        PlayerControllerv1 p = Lab.NewGame();
+        EngineLoop.Build(() =>
+        {
+            if (box) Lab.Solid("Step", 4, 1.5f, 4, 3);
+            else
+            {
+                CapsuleCollider c = Scenes.Obj("Step", null, LayerHelper.StaticEnvironment).AddComponent<CapsuleCollider>();
+                c.transform.position = new Vector3(4, 1.5f, 0);
+                c.direction = 0;
+                c.height = 4;
+                c.radius = 1.5f;
+            }
+        });
+        p.transform.position = new Vector3(5.8f, 4, 0);
+        Play.For(0.5f);
+        Lab.Hold(KeyCode.DownArrow, 0.1f);
+        Assert.Equal(box, p.IsOnLedge());
+        Assert.Empty(EngineLoop.errors);
+    }
 }
