@@ -117,12 +117,8 @@ public class ConstructionTests
         {
             lever = Pieces.Lever("Lever", 2);
             // Sunk in the ground under the player, who is built before it.
-            GameObject box = Scenes.Box("Elevator", null, 0, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
-            box.AddComponent<DynamicObjectTracker>();
-            elevator = Pieces.Construct<SFElevator>(box, 2);
-            elevator.floors[1].position = new Vector3(0, 3, 0);
+            elevator = Pieces.Elevator(lever, 0, -0.25f, new Vector3(0, 3, 0));
             elevator.speed = 2;
-            Pieces.Follow(elevator, lever);
         });
         Play.For(0.1f);
         lever.IncLever();
@@ -157,12 +153,7 @@ public class ConstructionTests
         EngineLoop.Build(() =>
         {
             lever = Pieces.Lever("Lever", 2);
-            GameObject box = Scenes.Box("Elevator", null, 0, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
-            box.AddComponent<DynamicObjectTracker>();
-            SFElevator elevator = Pieces.Construct<SFElevator>(box, 2);
-            elevator.floors[1].position = new Vector3(0, 3, 0);
-            elevator.speed = 2;
-            Pieces.Follow(elevator, lever);
+            Pieces.Elevator(lever, 0, -0.25f, new Vector3(0, 3, 0)).speed = 2;
             block = Scenes.Pushable<PullPushableStone>("Crate", null, 0.85f, 0.5f);
             block.active = false;
         });
@@ -215,12 +206,7 @@ public class ConstructionTests
         EngineLoop.Build(() =>
         {
             lever = Pieces.Lever("Lever", 2);
-            GameObject box = Scenes.Box("Elevator", null, 10, -0.25f, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
-            box.AddComponent<DynamicObjectTracker>();
-            SFElevator elevator = Pieces.Construct<SFElevator>(box, 2);
-            elevator.floors[1].position = new Vector3(3, 3, 0);
-            elevator.initialDelay = 0.5f;
-            Pieces.Follow(elevator, lever);
+            Pieces.Elevator(lever, 10, -0.25f, new Vector3(3, 3, 0)).initialDelay = 0.5f;
         });
         // Above the elevator: in the way of its rise only, not of its move to the right.
         Transform crate = Scenes.Box("Crate", null, 10, 0.3f, 1, 0.5f, LayerHelper.Default).transform;

@@ -119,12 +119,7 @@ public class LevelPieceMoreTests
         {
             Scenes.Box("Ground", null, 0, -1.5f, 20, 1, LayerHelper.StaticEnvironment);
             lever = Pieces.Lever("Lever", 2);
-            GameObject box = Scenes.Box("Elevator", null, 0, 0, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
-            box.AddComponent<DynamicObjectTracker>();
-            SFElevator elevator = Pieces.Construct<SFElevator>(box, 2);
-            elevator.floors[1].position = new Vector3(0, 3, 0);
-            elevator.speed = 2;
-            Pieces.Follow(elevator, lever);
+            Pieces.Elevator(lever, 0, 0, new Vector3(0, 3, 0)).speed = 2;
             GameObject go = Scenes.Box("Piston", null, 0, 0.76f, 1, 1, LayerHelper.DynamicEnvironment).gameObject;
             go.AddComponent<Rigidbody>();
             Chapter3Room12Piston p = go.AddComponent<Chapter3Room12Piston>();

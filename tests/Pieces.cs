@@ -26,6 +26,17 @@ static class Pieces
         c.states[state - 1].activatorCount++;
     }
 
+    /// <summary>A two-floor elevator, 2 by 0.5 at x, y, that lever sends to the floor at top.</summary>
+    public static SFElevator Elevator(SFLever lever, float x, float y, Vector3 top)
+    {
+        GameObject box = Scenes.Box("Elevator", null, x, y, 2, 0.5f, LayerHelper.DynamicEnvironment).gameObject;
+        box.AddComponent<DynamicObjectTracker>();
+        SFElevator elevator = Construct<SFElevator>(box, 2);
+        elevator.floors[1].position = top;
+        Follow(elevator, lever);
+        return elevator;
+    }
+
     public static SFLever Lever(string name, int count)
     {
         SFLever lever = Construct<SFLever>(Scenes.Obj(name, null, LayerHelper.Interactible), count);

@@ -41,26 +41,32 @@ public class TimedPiecesTests
         Assert.Empty(EngineLoop.errors);
     }
 
+    int rung;
+
+    // After a new game, a single trigger at x 3 that counts its rings, for the player's body.
+    SingleTriggerEventHandler Bell()
+    {
+        Play.Fresh();
+        Play.NewGame();
+        SingleTriggerEventHandler bell = null;
+        EngineLoop.Build(() =>
+        {
+            bell = Scenes.Box("Bell", null, 3, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<SingleTriggerEventHandler>();
+            bell.gameObjects = new System.Collections.Generic.List<GameObject> { GameSceneManager.instance.playerController.gameObject };
+            bell.m_event = Pieces.Listen(() => rung++);
+        });
+        return bell;
+    }
+
     // A tagged single trigger can be called off before its delay, and fires again on the next
     // entry while it is not used up.
     [Fact]
     public void TaggedSingleTriggerIsCancelledByTagAndFiresAgain()
     {
-        Play.Fresh();
-        Play.NewGame();
-        GameObject body = GameSceneManager.instance.playerController.gameObject;
-        int rung = 0;
-        TimeBridge bridge = null;
-        EngineLoop.Build(() =>
-        {
-            GameObject go = Scenes.Box("Bell", null, 3, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject;
-            bridge = go.AddComponent<TimeBridge>();
-            SingleTriggerEventHandler bell = go.AddComponent<SingleTriggerEventHandler>();
-            bell.gameObjects = new System.Collections.Generic.List<GameObject> { body };
-            bell.tag = "bell";
-            bell.delay = 0.5f;
-            bell.m_event = Pieces.Listen(() => rung++);
-        });
+        SingleTriggerEventHandler bell = Bell();
+        TimeBridge bridge = bell.gameObject.AddComponent<TimeBridge>();
+        bell.tag = "bell";
+        bell.delay = 0.5f;
         Pieces.PlayerAt(3);
         Play.For(0.2f);
         bridge.CancelTimerWithTag("bell");
@@ -81,18 +87,10 @@ public class TimedPiecesTests
     [Fact]
     public void UsedUpSingleTriggerFiresOnceForAnyOfItsObjects()
     {
-        Play.Fresh();
-        Play.NewGame();
-        GameObject body = GameSceneManager.instance.playerController.gameObject;
-        int rung = 0;
-        EngineLoop.Build(() =>
-        {
-            SingleTriggerEventHandler bell = Scenes.Box("Bell", null, 3, 1, 0.5f, 2, LayerHelper.IgnoreRaycast, true).gameObject.AddComponent<SingleTriggerEventHandler>();
-            bell.gameObjects = new System.Collections.Generic.List<GameObject> { Scenes.Obj("Other"), body };
-            bell.disableAfterUse = true;
-            bell.tag = string.Empty;
-            bell.m_event = Pieces.Listen(() => rung++);
-        });
+        SingleTriggerEventHandler bell = Bell();
+        bell.gameObjects.Insert(0, Scenes.Obj("Other"));
+        bell.disableAfterUse = true;
+        bell.tag = string.Empty;
         for (int i = 0; i < 2; i++)
         {
             Pieces.PlayerAt(3);
