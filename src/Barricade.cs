@@ -127,11 +127,11 @@ public class Barricade : InteractableObject
 		bool isTargetAvailable = false;
 		// Being neither on a bump nor grounded fails the check at once.
 		if ((!activePlayer.IsOnBump()) && (!activePlayer.IsOnGroundState())) return false;
-		var distVector = gameObject.transform.position.x - activePlayer.transform.position.x;
+		var xDistance = gameObject.transform.position.x - activePlayer.transform.position.x;
 		
 		// The barricade must lie on the side the player faces; a barricade at exactly the same x
 		// never counts.
-		if ((activePlayer.FacingLeft && distVector < 0) || (!activePlayer.FacingLeft && distVector > 0)) isTargetAvailable = true;
+		if ((activePlayer.FacingLeft && xDistance < 0) || (!activePlayer.FacingLeft && xDistance > 0)) isTargetAvailable = true;
 		return isTargetAvailable;
 	}
 

@@ -131,12 +131,10 @@ public class BarricadeGenerator : MonoBehaviour
             SFElevator farColliderElevator = bottomFar.collider.GetComponent<SFElevator>();
             SFElevator nearColliderElevator = bottomNear.collider.GetComponent<SFElevator>();
             
-            // The names are swapped: this is true when neither hit is an elevator, and the next is
-            // true when both hit the same elevator.
-            bool bothHitAreElevators = farColliderElevator == null && nearColliderElevator == null;
-            bool bothHitAreNotElevators = farColliderElevator != null && nearColliderElevator != null && farColliderElevator == nearColliderElevator;
+            bool neitherHitIsElevator = farColliderElevator == null && nearColliderElevator == null;
+            bool bothHitSameElevator = farColliderElevator != null && nearColliderElevator != null && farColliderElevator == nearColliderElevator;
             
-            if (bothHitAreElevators || bothHitAreNotElevators)
+            if (neitherHitIsElevator || bothHitSameElevator)
             {
               playerController.OnBarricade.Invoke();
               GameObject barricade = Instantiate(barricadePrefab);

@@ -19,7 +19,7 @@ public class CreditsHelper : MonoBehaviour
 	/// <summary>
 	/// Scroll speed multiplier: 1 normally, 5 while any key is held.
 	/// </summary>
-	private int keyDown = 1;
+	private int scrollMultiplier = 1;
 
 	public float coeff = 30f;
 
@@ -35,14 +35,14 @@ public class CreditsHelper : MonoBehaviour
 		{
 			if (Input.anyKey)
 			{
-				keyDown = 5;
+				scrollMultiplier = 5;
 			}
 			else
 			{
-				keyDown = 1;
+				scrollMultiplier = 1;
 			}
 			// E.g. coeff 30 at 60 fps moves 0.5 units per frame, 2.5 with a key held.
-			changeVec.y = TimeManager.DeltaTime * coeff * keyDown;
+			changeVec.y = TimeManager.DeltaTime * coeff * scrollMultiplier;
 			rect.position += changeVec;
 			if (musicEnd.position.y > endPoint.position.y)
 			{

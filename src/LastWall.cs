@@ -62,11 +62,11 @@ public class LastWall : InteractableObject
   protected override bool SnapPlayer()
   {
     player = GameSceneManager.instance.GetActivePlayerController();
-    bool isFacingCrystal = player.FacingLeft ? player.transform.position.x - transform.position.x > 0 : player.transform.position.x - transform.position.x < 0;
+    bool isFacingWall = player.FacingLeft ? player.transform.position.x - transform.position.x > 0 : player.transform.position.x - transform.position.x < 0;
 
     if (player.IsOnBump() || player.IsOnGroundState())
     {
-      if (isFacingCrystal)
+      if (isFacingWall)
       {
         return true;
       }

@@ -14,7 +14,7 @@ public class ParticleHelper : MonoBehaviour
     float smallT;
     float overallTime;
     Transform moveObj;
-    float amp;
+    float sinSpeed;
     float a;
     float b;
     public delegate void del();
@@ -39,7 +39,7 @@ public class ParticleHelper : MonoBehaviour
         if (!stop)
         {
             t += Time.deltaTime;
-            smallT += Time.deltaTime * amp;
+            smallT += Time.deltaTime * sinSpeed;
             float sinT = Mathf.Sin(smallT);
             float x = t / overallTime;
             // Eased progress. For example, with moveTime 1, sin(x^0.7 * 1.5) passes 0.98 at about
@@ -77,7 +77,7 @@ public class ParticleHelper : MonoBehaviour
         smallT = 0;
         moveObj = obj;
         overallTime = moveTime;
-        amp = sinTime;
+        sinSpeed = sinTime;
         b = Vector3.Magnitude(starting.position - ending.position);
         a = amplitude;
         // Returns before activating anything when start and end coincide, since CalculatePoint

@@ -1779,9 +1779,9 @@ public class PlayerControllerv1 : MonoBehaviour {
 		_jumpingPressed = false;
 	}
 	
-	public void EnableJumps (bool jumpLock)
+	public void EnableJumps (bool enable)
 	{
-		JumpValues.EnableJumps = jumpLock;
+		JumpValues.EnableJumps = enable;
 	}
 	
 	public void Jump() {

@@ -27,14 +27,14 @@ public class PullPushableLog : PullPushable
         // moving log does not tip over while floating.
         if (isMoving && lockRotation)
         { //jezeli sie ruszamy i rotacja jest zablokowana, by nie przewrocic sie do wody
-            RaycastHit rightHit = new RaycastHit();
             RaycastHit leftHit = new RaycastHit();
-            Physics.Raycast(_relativeTopRightPoint, Vector3.down, out leftHit, 0.9f, ~LayerMask.GetMask(LayerHelper.Camera, LayerHelper.Default), QueryTriggerInteraction.Collide);
-            Physics.Raycast(_relativeTopLeftPoint, Vector3.down, out rightHit, 0.9f, ~LayerMask.GetMask(LayerHelper.Camera, LayerHelper.Default), QueryTriggerInteraction.Collide);
+            RaycastHit rightHit = new RaycastHit();
+            Physics.Raycast(_relativeTopRightPoint, Vector3.down, out rightHit, 0.9f, ~LayerMask.GetMask(LayerHelper.Camera, LayerHelper.Default), QueryTriggerInteraction.Collide);
+            Physics.Raycast(_relativeTopLeftPoint, Vector3.down, out leftHit, 0.9f, ~LayerMask.GetMask(LayerHelper.Camera, LayerHelper.Default), QueryTriggerInteraction.Collide);
 
-            if (leftHit.collider != null && rightHit.collider != null)
+            if (rightHit.collider != null && leftHit.collider != null)
             {
-                if (leftHit.collider.gameObject.layer == LayerMask.NameToLayer(LayerHelper.Water) && rightHit.collider.gameObject.layer == LayerMask.NameToLayer(LayerHelper.Water))
+                if (rightHit.collider.gameObject.layer == LayerMask.NameToLayer(LayerHelper.Water) && leftHit.collider.gameObject.layer == LayerMask.NameToLayer(LayerHelper.Water))
                 {//jezeli oba punkty sa nad woda
                     
                     if (finalAngle == 0) //jezeli przechylony powyzej 180, to obracamy do 360 zamiast do 0
