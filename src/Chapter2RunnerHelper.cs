@@ -7,10 +7,10 @@ public class Chapter2RunnerHelper : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		PullPushable component = GetComponent<PullPushable>();
-		if (component != null)
+		PullPushable pullPushable = GetComponent<PullPushable>();
+		if (pullPushable != null)
 		{
-			component.checkPlayerInterception = false;
+			pullPushable.checkPlayerInterception = false;
 		}
 	}
 }

@@ -53,9 +53,9 @@ public class CrystalEmission : MonoBehaviour
 			// Cubic ease: with time 8 the rise ends at t = 2, since 2³ = 8.
 			if (t * t * t < time)
 			{
-				float @float = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
+				float emission = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
 				light.intensity = minLight + t * t * t / time * (maxLight - minLight);
-				rend.material.SetFloat("_EmissionColor", @float);
+				rend.material.SetFloat("_EmissionColor", emission);
 				return;
 			}
 			rend.material.SetFloat("_EmissionColor", randomMaxEmission);
@@ -67,9 +67,9 @@ public class CrystalEmission : MonoBehaviour
 		t -= TimeManager.DeltaTime;
 		if (t * t * t > 0f)
 		{
-			float float2 = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
+			float emission = Mathf.Lerp(minEmission, randomMaxEmission, t * t * t / time);
 			light.intensity = minLight + t * t * t / time * (maxLight - minLight);
-			rend.material.SetFloat("_EmissionColor", float2);
+			rend.material.SetFloat("_EmissionColor", emission);
 		}
 		else if (t * t * t < waitTime)
 		{

@@ -117,34 +117,34 @@ public class DialogueManager : MonoBehaviour
         // A dialogue's index is its position in the file, and ShowDialogue uses that index.
         foreach (XmlNode e in eList)
         {
-            Dialogue x;
-            x.verses = new List<Verse>();
+            Dialogue dialogue;
+            dialogue.verses = new List<Verse>();
 
             // Each child of a Dialogue element is one verse. Its children are read in order: text,
             // time, then an optional colour, which defaults to "white".
             foreach (XmlNode v in e)
             {
-                Verse a;
+                Verse verse;
 
                 XmlNode n = v.FirstChild;
-                a.text = n.InnerText;
+                verse.text = n.InnerText;
 
                 n = n.NextSibling;
-                a.time = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
+                verse.time = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
                 n = n.NextSibling;
                 if (n != null)
                 {
-                    a.color = n.InnerText;
+                    verse.color = n.InnerText;
                 }
                 else
                 {
-                    a.color = "white";
+                    verse.color = "white";
                 }
 
-                x.verses.Add(a);
+                dialogue.verses.Add(verse);
             }
-            dialogues.Add(x);
+            dialogues.Add(dialogue);
         }
     }
 
@@ -152,8 +152,8 @@ public class DialogueManager : MonoBehaviour
     {
         // For chapter 2 and dialogue 5 the event is "Play_c2d5". The voice always plays, but
         // subtitles show only when the subtitle option is not 0.
-        string wiseEvent = "Play_c" + currentChapter + "d" + i;
-        AkSoundEngine.PostEvent(wiseEvent, GameSceneManager.instance.GetActivePlayerController().gameObject);
+        string wwiseEvent = "Play_c" + currentChapter + "d" + i;
+        AkSoundEngine.PostEvent(wwiseEvent, GameSceneManager.instance.GetActivePlayerController().gameObject);
 
         if (OptionsManager.instance.GetSelectedSubtitle() != 0)
         {

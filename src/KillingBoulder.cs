@@ -12,11 +12,11 @@ public class KillingBoulder : PlayerKiller
     {
         SetMoving();
 
-        bool b = Mathf.Abs(_rb.velocity.y) > playerKillSpeed || Mathf.Abs(_rb.velocity.x) > playerKillSpeed;
+        bool fastEnoughToKill = Mathf.Abs(_rb.velocity.y) > playerKillSpeed || Mathf.Abs(_rb.velocity.x) > playerKillSpeed;
         // Layer changes only on a transition, unlike the base class, which updates only the flag.
-        if (isPlayerKiller != b)
+        if (isPlayerKiller != fastEnoughToKill)
         {
-            isPlayerKiller = b;
+            isPlayerKiller = fastEnoughToKill;
             ChangeLayer();
         }
     }

@@ -132,7 +132,7 @@ public class PlayerControllerv1 : MonoBehaviour {
 	// Climb
 	public Action OnClimbUpwardStateEnter;
 	public Action OnClimbDownwardStateEnter;
-	public Action OnClimbIdledleStateEnter;
+	public Action OnClimbIdleStateEnter;
 	public Action OnClimbExit;
 	// Magic
     public Action<Collider> OnCollidedSurfaceChanged;
@@ -673,8 +673,8 @@ public class PlayerControllerv1 : MonoBehaviour {
 		}
 
 		if (IsOnClimbIdle()) {
-			if (OnClimbIdledleStateEnter != null) {
-				OnClimbIdledleStateEnter();
+			if (OnClimbIdleStateEnter != null) {
+				OnClimbIdleStateEnter();
 			}
 		}
 
@@ -1248,9 +1248,9 @@ public class PlayerControllerv1 : MonoBehaviour {
 	/// is free only if nothing on the given layers overlaps that capsule.
 	/// </summary>
 	public static bool IsPositionAvailable(Vector3 vec, int layermask, QueryTriggerInteraction qti = QueryTriggerInteraction.Ignore) {
-        Vector3 pointALowered = new Vector3(vec.x, vec.y + 0.25f, vec.z);
-        Vector3 pointBLowered = new Vector3(0, -0.5f, 0);
-        return !Physics.CheckCapsule(pointALowered, pointALowered + pointBLowered, 0.3f, layermask, qti);
+        Vector3 capsuleTop = new Vector3(vec.x, vec.y + 0.25f, vec.z);
+        Vector3 topToBottom = new Vector3(0, -0.5f, 0);
+        return !Physics.CheckCapsule(capsuleTop, capsuleTop + topToBottom, 0.3f, layermask, qti);
     }
 
 	private float GetMaxSpeed() {
@@ -1969,13 +1969,13 @@ public class PlayerControllerv1 : MonoBehaviour {
 	*/
 	private Vector3 GetClosestPointTo(Vector3 basePoint, Vector3[] pointsToCheck) {
 		Vector3 closestPoint = Vector3.zero;
-		float closestestDistance = Mathf.Infinity;
+		float closestDistance = Mathf.Infinity;
 		for (int i = 0; i < pointsToCheck.Length; i++) {
 			Vector3 p = pointsToCheck[i];
 			float distance = Vector3.Distance(p, basePoint);
-			if (distance < closestestDistance) {
+			if (distance < closestDistance) {
 				closestPoint = p;
-				closestestDistance = distance;
+				closestDistance = distance;
 			}
 		}
 		return closestPoint;

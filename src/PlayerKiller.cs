@@ -52,10 +52,10 @@ public class PlayerKiller : MonoBehaviour
     {
         SetMoving();
 
-        bool b = Mathf.Abs(_rb.velocity.y) > playerKillSpeed || Mathf.Abs(_rb.velocity.x) > playerKillSpeed;
-        if (isPlayerKiller != b)
+        bool fastEnoughToKill = Mathf.Abs(_rb.velocity.y) > playerKillSpeed || Mathf.Abs(_rb.velocity.x) > playerKillSpeed;
+        if (isPlayerKiller != fastEnoughToKill)
         {
-            isPlayerKiller = b;
+            isPlayerKiller = fastEnoughToKill;
         }
     }
 

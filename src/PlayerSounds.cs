@@ -27,7 +27,7 @@ public class PlayerSounds : MonoBehaviour
       controller.OnMagicalFormWallPassSuccess += MagicFormWallPass;
       controller.OnClimbDownwardStateEnter += ClimbDownStart;
       controller.OnClimbUpwardStateEnter += ClimbDownEnd;
-      controller.OnClimbIdledleStateEnter += ClimbDownEnd;
+      controller.OnClimbIdleStateEnter += ClimbDownEnd;
       controller.OnClimbExit += ClimbDownEnd;
       controller.OnSlopeSlideExit += SlopeSlideEnd;
       controller.OnSlopeSlideEnter += SlopeSlideStart;

@@ -8,9 +8,9 @@ public class TurtleSwimPositionAdjuster : MonoBehaviour
     /// True adds adjustVector after the delay and false subtracts it, so an enter/exit pair cancels
     /// out.
     /// </summary>
-    public void Adjust(bool b, float delay)
+    public void Adjust(bool isSwimEnter, float delay)
     {
-        if (b)
+        if (isSwimEnter)
         {
             TimeManager.instance.StartTimer(delay, delegate { transform.position += adjustVector; }, false);
         }

@@ -20,21 +20,21 @@ namespace Scripts.Core.Utils
 		/// </summary>
 		public static Vector3 GetNormal(Vector3[] points, int i)
 		{
-			Vector3 vector;
+			Vector3 direction;
 			if (i == 0)
 			{
-				vector = (points[i] - points[i + 1]).normalized;
+				direction = (points[i] - points[i + 1]).normalized;
 			}
 			else if (i == points.Length - 1)
 			{
-				vector = (points[i - 1] - points[i]).normalized;
+				direction = (points[i - 1] - points[i]).normalized;
 			}
 			else
 			{
-				vector = (points[i - 1] - points[i + 1]).normalized;
+				direction = (points[i - 1] - points[i + 1]).normalized;
 			}
 			// Rotates the direction a quarter turn in the XY plane; z is dropped.
-			return new Vector3(vector.y, 0f - vector.x);
+			return new Vector3(direction.y, 0f - direction.x);
 		}
 	}
 }

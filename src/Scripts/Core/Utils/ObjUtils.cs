@@ -7,8 +7,8 @@ namespace Scripts.Core.Utils
 		public static void ToForlder(this GameObject obj, string folder)
 		{
 			// Reuses the first object with this name, else creates it; local transform is kept.
-			GameObject gameObject = GameObject.Find(folder) ?? new GameObject(folder);
-			obj.transform.SetParent(gameObject.transform, worldPositionStays: false);
+			GameObject folderObject = GameObject.Find(folder) ?? new GameObject(folder);
+			obj.transform.SetParent(folderObject.transform, worldPositionStays: false);
 		}
 	}
 }

@@ -36,13 +36,13 @@ namespace Scripts.Core.Tools.Physics
 				return;
 			}
 			List<Vector3> curve = Curve.GetCurve();
-			Vector2[] array = new Vector2[curve.Count];
+			Vector2[] points = new Vector2[curve.Count];
 			for (int i = 0; i < curve.Count; i++)
 			{
 				// The Vector3-to-Vector2 conversion drops z.
-				array[i] = curve[i];
+				points[i] = curve[i];
 			}
-			edge.points = array;
+			edge.points = points;
 		}
 	}
 }
