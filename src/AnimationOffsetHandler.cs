@@ -11,6 +11,6 @@ public class AnimationOffsetHandler : MonoBehaviour
         _anim = GetComponent<Animator>();
         // A random offset between 0 and range keeps copies of the same animation from playing in
         // step.
-        _anim.SetFloat("offset", (float)Random.Range(0, range));
+        _anim.SetFloat("offset", Random.Range(0, range));
     }
 }

@@ -9,11 +9,11 @@ public class BarricadeControlHelper : MonoBehaviour
 	{
 		if (GameSceneManager.instance.barricadeActive)
 		{
-			base.gameObject.SetActive(true);
+			gameObject.SetActive(true);
 		}
 		else
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

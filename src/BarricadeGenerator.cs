@@ -11,7 +11,7 @@ public class BarricadeGenerator : MonoBehaviour
   
   private void Start()
   {
-    _upperCheck = transform.Find("Model").Find("UpperCheck").transform;
+    _upperCheck = transform.Find("Model").Find("UpperCheck");
     playerController = GetComponent<PlayerControllerv1>();
   }
   

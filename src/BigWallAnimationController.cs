@@ -7,7 +7,6 @@ public class BigWallAnimationController : MonoBehaviour
 	/// </summary>
 	public void Break()
 	{
-		Animator component = GetComponent<Animator>();
-		component.SetTrigger("breakWall");
+		GetComponent<Animator>().SetTrigger("breakWall");
 	}
 }

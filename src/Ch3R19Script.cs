@@ -559,7 +559,7 @@ public class Ch3R19Script : MonoBehaviour
         float t = 0;
         part.Play();
         AkSoundEngine.PostEvent("Room19WaterStart", valve);
-        MiniTimer mTimer = TimeManager.instance.StartTimer(1f, () =>
+        TimeManager.instance.StartTimer(1f, () =>
         {
             t += TimeManager.DeltaTime;
             valve.transform.localScale = Vector3.Lerp(startScale, endScale, t / 1f);
@@ -567,12 +567,12 @@ public class Ch3R19Script : MonoBehaviour
             rip.strength = Mathf.Lerp(rippleStartStr, rippleEndStr, t / 1f);
         }, () =>
         {
-            MiniTimer mTimerWater = TimeManager.instance.StartTimer(fillTime - 3f, () =>
+            TimeManager.instance.StartTimer(fillTime - 3f, () =>
             {
                 t = 0;
                 part.Stop(true);
                 AkSoundEngine.PostEvent("Room19WaterStop", valve);
-                MiniTimer mTimerValve = TimeManager.instance.StartTimer(2f, ()=>{
+                TimeManager.instance.StartTimer(2f, ()=>{
                     t += TimeManager.DeltaTime;
                     valve.transform.localScale = Vector3.Lerp(endScale, startScale, t / 2f);
                     rip.transform.position = Vector3.Lerp(rippleEndPos, rippleStartPos, t / 2f);

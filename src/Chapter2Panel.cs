@@ -18,10 +18,6 @@ public class Chapter2Panel : MonoBehaviour
 
     public void StartFadeIn () {
 	    
-	    MiniTimer.onCompleteCallback cm = () =>
-	    {
-	        gameObject.SetActive(false);
-	    };
 	    // Despite the name this lowers alpha by 0.03 each tick for 1 s and deactivates the panel
 	    // at the end; the final alpha depends on the tick rate.
 	    TimeManager.instance.StartTimer(1f, () =>
@@ -30,7 +26,7 @@ public class Chapter2Panel : MonoBehaviour
 	        alpha -= .03f;
 	        panel.color = new Color(panel.color.r, panel.color.g, panel.color.b, alpha);
 
-        }, cm, false);
+        }, () => { gameObject.SetActive(false); }, false);
     }
 
     public void StartFadeOut()

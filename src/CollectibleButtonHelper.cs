@@ -15,8 +15,7 @@ public class CollectibleButtonHelper : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		bool flag = CollectibleManager.instance.isUnlocked(id);
-		if (flag)
+		if (CollectibleManager.instance.isUnlocked(id))
 		{
 			thumbnail.sprite = CollectibleManager.instance.collectibles[id].thumbnail;
 			button.interactable = true;

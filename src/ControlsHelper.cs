@@ -13,13 +13,13 @@ public class ControlsHelper : MonoBehaviour
 	{
 		if (GameSceneManager.instance.GetActiveInputDevice() == GameSceneManager.InputType.controller)
 		{
-			keyboard.SetActive(value: false);
-			controller.SetActive(value: true);
+			keyboard.SetActive(false);
+			controller.SetActive(true);
 		}
 		else
 		{
-			keyboard.SetActive(value: true);
-			controller.SetActive(value: false);
+			keyboard.SetActive(true);
+			controller.SetActive(false);
 		}
 	}
 }

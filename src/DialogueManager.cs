@@ -191,7 +191,7 @@ public class DialogueManager : MonoBehaviour
 			{
 				if (dialogues[d].verses.Count > v + 1)
 				{
-					@ShowVerse(d, v + 1);
+					ShowVerse(d, v + 1);
 					isDialogueActive = true;
 				}
 				else

@@ -296,7 +296,7 @@ public class PlayerControllerv1 : MonoBehaviour {
         _wallJumpVector = Quaternion.AngleAxis(WallValues.WallJumpAngle, Vector3.forward) * Vector3.right;
 		
 		InitialDynamicEnvLayerMask = DynamicEnvLayerMask;
-		_collisionMask = (LayerMask)((int)StaticEnvLayerMask | (int)DynamicEnvLayerMask);
+		_collisionMask = StaticEnvLayerMask | DynamicEnvLayerMask;
 		
         _rb = GetComponent<Rigidbody>();
 		if(gameObject.CompareTag(TagHelper.Player))
@@ -697,8 +697,7 @@ public class PlayerControllerv1 : MonoBehaviour {
         CollidingAgainst = CheckSurroundings();
         if (HasFlag(CollidedSurface.Ground)) {
             if (IsFalling() || IsJumping() || IsOnWallSliding()) {
-                BreakableParent platform = null;
-                platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
+                BreakableParent platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
                 BreakPlatform(platform, 0.01f);
 
 
@@ -1018,8 +1017,7 @@ public class PlayerControllerv1 : MonoBehaviour {
            
             // Moving faster than walking speed on a breakable platform breaks it.
             if (Mathf.Abs(_velocity.x) > MoveValues.GroundSpeed && _collidersAgainst[DirectionDown] != null) {
-                BreakableParent platform = null;
-                platform = _collidersAgainst[DirectionDown].gameObject.GetComponentInParent<BreakableParent>();
+                BreakableParent platform = _collidersAgainst[DirectionDown].gameObject.GetComponentInParent<BreakableParent>();
                 BreakPlatform(platform, 0.01f);
             }
         }
@@ -1199,7 +1197,7 @@ public class PlayerControllerv1 : MonoBehaviour {
             extraAngle = Vector3.Angle(_colliderNormals[DirectionSlopeDown], Vector3.up);
             // If the centre slope probe and the side probe disagree and the centre is not a
             // vertical wall, the side probe is treated as a wall at 90 degrees.
-            if ((extraAngle != 90f && upAngle != extraAngle) != false) {
+            if (extraAngle != 90f && upAngle != extraAngle) {
                 upAngle = 90;
             }
 
@@ -1463,7 +1461,7 @@ public class PlayerControllerv1 : MonoBehaviour {
 	}
 
     private void UpdateCollisionMask() {
-        _collisionMask = (LayerMask)((int)StaticEnvLayerMask | (int)DynamicEnvLayerMask);
+        _collisionMask = StaticEnvLayerMask | DynamicEnvLayerMask;
     }
 
 	public void ResetDynamicEnvLayerMask() {
@@ -1472,7 +1470,7 @@ public class PlayerControllerv1 : MonoBehaviour {
 	}
 
 	public void AddToDynamicEnvLayerMask(string layerName) {
-		DynamicEnvLayerMask = (LayerMask)((int)DynamicEnvLayerMask | LayerMask.GetMask(layerName));
+		DynamicEnvLayerMask = DynamicEnvLayerMask | LayerMask.GetMask(layerName);
 		UpdateCollisionMask();
 	}
 
@@ -1820,8 +1818,7 @@ public class PlayerControllerv1 : MonoBehaviour {
                     OnNormalJump();
 
                 if (_collidersAgainst[0] != null) {
-                    BreakableParent platform = null;
-                    platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
+                    BreakableParent platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
                     BreakPlatform(platform, 0.01f);
                 }
 			} else {

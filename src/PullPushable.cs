@@ -477,7 +477,7 @@ public class PullPushable : PlayerKiller
             // the platform under it.
             if (!_rb.isKinematic)
             {//przelatuje przez nimi, ma skrocony dystans przez rotacje
-                RaycastHit rayCast = new RaycastHit(); ;
+                RaycastHit rayCast = new RaycastHit();
                 Physics.Raycast(
                 _col.bounds.center,
                 Vector3.down,

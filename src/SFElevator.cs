@@ -42,7 +42,7 @@ public class SFElevator : SFConstruction
         {
             // Floor positions are offsets from the elevator's position at Start. Example: elevator
             // at (2,0,0) and floor (0,3,0) gives world point (2,3,0).
-            floors[i].worldPosition = floors[i].position + (Vector3)(this.transform.position);
+            floors[i].worldPosition = floors[i].position + this.transform.position;
         }
         // The ramp widens the obstruction box by 1.05 on each side along x.
         if(hasRamp)

@@ -71,8 +71,8 @@ public class SFMovingPlatform : SFConstruction
 
         // Start and end points are offsets from the platform position at Start, taken before any
         // saved position is applied.
-        startPoint.worldPosition = startPoint.position + (Vector3)(transform.position);
-        endPoint.worldPosition = endPoint.position + (Vector3)(transform.position);
+        startPoint.worldPosition = startPoint.position + transform.position;
+        endPoint.worldPosition = endPoint.position + transform.position;
 
         horizontalDirection = Vector3.zero;
         verticalDirection = Vector3.zero;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 public class SubtitleHelper : MonoBehaviour
 {
-    private static System.Collections.Generic.Dictionary<string, int> ed;
-
     public Text text;
     public GameObject panel;
 

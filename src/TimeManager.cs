@@ -57,7 +57,7 @@ public class TimeManager : MonoBehaviour
 
     public static int GetProjectFrameCount(float time)
     {
-        return Mathf.RoundToInt(GetFrameCount(time));
+        return GetFrameCount(time);
     }
 
     /// <summary>

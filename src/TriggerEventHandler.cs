@@ -26,8 +26,7 @@ public class TriggerEventHandler : MonoBehaviour
         {
                 if (gameObjects[i] == coll.gameObject)
             {
-                int j = i;
-                UnityEvent currentEvent = events[j];
+                UnityEvent currentEvent = events[i];
                         if (tags.Count == 0)
                         {
                             TimeManager.instance.StartTimer(delays[i], () => currentEvent.Invoke());
@@ -36,15 +35,15 @@ public class TriggerEventHandler : MonoBehaviour
                     {
                         TimeManager.instance.StartTimer(delays[i], () => currentEvent.Invoke(), tags[i]);
                     }
-                if (disableAfterUse[j])
+                if (disableAfterUse[i])
                 {
-                    delays.RemoveAt(j);
-                    gameObjects.RemoveAt(j);
-                    disableAfterUse.RemoveAt(j);
-                    events.RemoveAt(j);
+                    delays.RemoveAt(i);
+                    gameObjects.RemoveAt(i);
+                    disableAfterUse.RemoveAt(i);
+                    events.RemoveAt(i);
                     if (tags.Count > 0)
                     {
-                        tags.RemoveAt(j);
+                        tags.RemoveAt(i);
                     }
                 }
             }

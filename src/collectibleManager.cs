@@ -157,7 +157,7 @@ public class CollectibleManager : MonoBehaviour
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(List<CollectibleState>));
 			FileStream file = File.Create(collectibleSavePath);
-			serializer.Serialize(file, (collectibleSaveData));
+			serializer.Serialize(file, collectibleSaveData);
 			file.Close();
 
 		}

@@ -27,11 +27,11 @@ namespace Scripts.Demo
 				drop.AddForce(Vector3.right * 5f);
 			}
 			// Falling below y -6 stops it and resets it to (5.5, 0).
-			if (base.transform.position.y < -6f)
+			if (transform.position.y < -6f)
 			{
 				GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 				GetComponent<Rigidbody2D>().angularVelocity = 0f;
-				base.transform.position = new Vector3(5.5f, 0f);
+				transform.position = new Vector3(5.5f, 0f);
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Scripts.Core.Utils
 				direction = (points[i - 1] - points[i + 1]).normalized;
 			}
 			// Rotates the direction a quarter turn in the XY plane; z is dropped.
-			return new Vector3(direction.y, 0f - direction.x);
+			return new Vector3(direction.y, -direction.x);
 		}
 	}
 }

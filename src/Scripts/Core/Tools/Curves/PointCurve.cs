@@ -12,10 +12,9 @@ namespace Scripts.Core.Tools.Curves
 		/// </summary>
 		public PointCurve()
 		{
-			List<Vector3> list = new List<Vector3>();
-			list.Add(new Vector3(-1f, 0f, 0f));
-			list.Add(new Vector3(1f, 0f, 0f));
-			Points = list;
+			Points = new List<Vector3>();
+			Points.Add(new Vector3(-1f, 0f, 0f));
+			Points.Add(new Vector3(1f, 0f, 0f));
 		}
 
 		public override List<Vector3> GetCurve()
