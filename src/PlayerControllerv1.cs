@@ -220,9 +220,9 @@ public class PlayerControllerv1 : MonoBehaviour {
 	private Vector3 _downVec;
 	public int NumOfIterations = 2;
 	
-	private Collider[] _previousColliderAgainst = new Collider[7];
-	private Collider[] _collidersAgainst = new Collider[7];
-	private Vector3[] _colliderNormals = new Vector3[7];
+	private Collider[] _previousColliderAgainst = new Collider[DirectionCount];
+	private Collider[] _collidersAgainst = new Collider[DirectionCount];
+	private Vector3[] _colliderNormals = new Vector3[DirectionCount];
 	private bool _canHangAgain = true;
 	private bool _ledgeClimb;
 	private bool _ledgeClimbStarted;
@@ -464,11 +464,11 @@ public class PlayerControllerv1 : MonoBehaviour {
     }
 
     public bool IsOnMovingPlatform() {
-        if (!_collidersAgainst[0]) {
+        if (!_collidersAgainst[DirectionDown]) {
             return false;
         }
 
-        return IsOnGround() && Utils.IsInLayer(DynamicEnvLayerMask, _collidersAgainst[0].gameObject.layer);
+        return IsOnGround() && Utils.IsInLayer(DynamicEnvLayerMask, _collidersAgainst[DirectionDown].gameObject.layer);
 	}
 
 	public bool IsOnLever() {
@@ -697,7 +697,7 @@ public class PlayerControllerv1 : MonoBehaviour {
         CollidingAgainst = CheckSurroundings();
         if (HasFlag(CollidedSurface.Ground)) {
             if (IsFalling() || IsJumping() || IsOnWallSliding()) {
-                BreakableParent platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
+                BreakableParent platform = _collidersAgainst[DirectionDown].gameObject.GetComponentInParent<BreakableParent>();
                 BreakPlatform(platform, 0.01f);
 
 
@@ -872,18 +872,18 @@ public class PlayerControllerv1 : MonoBehaviour {
 		// The moving object to follow comes from the ground below first, then from side walls on
 		// the ground layer; with no ground it comes from the wall being held or from a slope
 		// probe.
-		if (_collidersAgainst[0] != null) {
+		if (_collidersAgainst[DirectionDown] != null) {
 			if ((IsOnGround() || IsOnLedgeDown()) && Utils.IsInLayer(DynamicEnvLayerMask, _collidersAgainst[DirectionDown].gameObject.layer)) {
 				SetMovingObjectByDirection(DirectionDown);
-			} else if (IsOnGround() && _collidersAgainst[2] != null && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[2].gameObject.layer)) {
+			} else if (IsOnGround() && _collidersAgainst[DirectionLeft] != null && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[DirectionLeft].gameObject.layer)) {
 				SetMovingObjectByDirection(DirectionLeft);
-			} else if (IsOnGround() && _collidersAgainst[3] != null && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[3].gameObject.layer)) {
+			} else if (IsOnGround() && _collidersAgainst[DirectionRight] != null && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[DirectionRight].gameObject.layer)) {
 				SetMovingObjectByDirection(DirectionRight);
 			} else if(IsOnBump()) {
 		
-				if (FacingLeft && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[2].gameObject.layer)) {
+				if (FacingLeft && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[DirectionLeft].gameObject.layer)) {
 					SetMovingObjectByDirection(DirectionLeft);
-				} else if (!FacingLeft && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[3].gameObject.layer)) {
+				} else if (!FacingLeft && Utils.IsInLayer(LayerMask.GetMask(LayerHelper.DynamicEnvironment), _collidersAgainst[DirectionRight].gameObject.layer)) {
 					SetMovingObjectByDirection(DirectionRight);
 				} else {
 					_movingObject = null;
@@ -897,15 +897,15 @@ public class PlayerControllerv1 : MonoBehaviour {
 			if (FacingWallCheck()) {
 				if (IsOnLedge()) {
 					if (FacingLeft) {
-						SetMovingObjectByDirection(2);
+						SetMovingObjectByDirection(DirectionLeft);
 					} else {
-						SetMovingObjectByDirection(3);
+						SetMovingObjectByDirection(DirectionRight);
 					}
 				} else if (IsOnWallHold() || IsOnWallSliding()) {
 					if (FacingLeft == true) {
-						SetMovingObjectByDirection(2);
+						SetMovingObjectByDirection(DirectionLeft);
 					} else {
-						SetMovingObjectByDirection(3);
+						SetMovingObjectByDirection(DirectionRight);
 					}
 
 				} else {
@@ -1214,10 +1214,10 @@ public class PlayerControllerv1 : MonoBehaviour {
                 dir = Quaternion.Euler(0, 0, -90f * speedSign) * _colliderNormals[checkDirection];
             }
 
-        } else if (_collidersAgainst[0] != null) {
-            extraAngle = Vector3.Angle(_colliderNormals[0], Vector3.up);
+        } else if (_collidersAgainst[DirectionDown] != null) {
+            extraAngle = Vector3.Angle(_colliderNormals[DirectionDown], Vector3.up);
             if (extraAngle < 70f) {
-                dir = Quaternion.Euler(0, 0, -90f * speedSign) * _colliderNormals[0];  
+                dir = Quaternion.Euler(0, 0, -90f * speedSign) * _colliderNormals[DirectionDown];  
             } else {
                 // Ground steeper than 70 degrees under the centre gives a large flat push into the
                 // wall.
@@ -1228,16 +1228,16 @@ public class PlayerControllerv1 : MonoBehaviour {
             dir = new Vector3(speedSign, 0, 0);
         }
 
-        if (_collidersAgainst[0] == null) {
+        if (_collidersAgainst[DirectionDown] == null) {
             // With nothing under the centre, a strong downward part keeps the character stuck to
             // the ground through edges and dips.
             dir += new Vector3(0, -10f, 0);
         }
 
 		Debug.DrawRay (this.transform.position, dir, Color.red);
-        Debug.DrawRay(this.transform.position, _colliderNormals[0], Color.white, 1f);
-        Debug.DrawRay(this.transform.position, _colliderNormals[4], Color.cyan, 1f);
-        Debug.DrawRay(this.transform.position, _colliderNormals[5], Color.blue, 1f);
+        Debug.DrawRay(this.transform.position, _colliderNormals[DirectionDown], Color.white, 1f);
+        Debug.DrawRay(this.transform.position, _colliderNormals[DirectionSlopeLeft], Color.cyan, 1f);
+        Debug.DrawRay(this.transform.position, _colliderNormals[DirectionSlopeRight], Color.blue, 1f);
         return dir;
     }
 
@@ -1325,7 +1325,7 @@ public class PlayerControllerv1 : MonoBehaviour {
     private bool CheckIfAtWallHold() {
 		// The wall in front must be exactly vertical, with its normal within 0.00001 of straight
 		// out; a sloped wall never allows a hold.
-		if((FacingLeft && _colliderNormals[2].x >= 0.99999f) || (!FacingLeft && _colliderNormals[3].x <= -0.99999f)) {
+		if((FacingLeft && _colliderNormals[DirectionLeft].x >= 0.99999f) || (!FacingLeft && _colliderNormals[DirectionRight].x <= -0.99999f)) {
 			bool upperCheck = Physics.OverlapSphere(_upperCheck.position, PhysicValues.ColliderCheckDistance, _collisionMask, QueryTriggerInteraction.Ignore).Length > 0;
 			bool lowerCheck = Physics.OverlapSphere(_lowerCheck.position, PhysicValues.ColliderCheckDistance, _collisionMask, QueryTriggerInteraction.Ignore).Length > 0;
 			return upperCheck && lowerCheck && !IsOnGround() && !IsOnLedge();
@@ -1334,9 +1334,9 @@ public class PlayerControllerv1 : MonoBehaviour {
 	}
 	
 	private bool CheckIfAtLedge() {
-		if((FacingLeft && _colliderNormals[2].x >= 0.99999f) || (!FacingLeft && _colliderNormals[3].x <= -0.99999f)) {
+		if((FacingLeft && _colliderNormals[DirectionLeft].x >= 0.99999f) || (!FacingLeft && _colliderNormals[DirectionRight].x <= -0.99999f)) {
             // Capsule colliders can never be grabbed as ledges.
-            if (_collidersAgainst[2] is CapsuleCollider || _collidersAgainst[3] is CapsuleCollider) {
+            if (_collidersAgainst[DirectionLeft] is CapsuleCollider || _collidersAgainst[DirectionRight] is CapsuleCollider) {
                 return false;
             }
 			// A ledge means the upper probe touches something while the ledge probe above it is
@@ -1410,7 +1410,7 @@ public class PlayerControllerv1 : MonoBehaviour {
                         playerKiller.ChangeLayer(false);
                     }
                     
-                } else if (_movingObject != null && _movingObject.Velocity.y > 1f && _movingObject == GetMovingObjectByDirection(0) && GameSceneManager.instance.isPlayerDead == false) {
+                } else if (_movingObject != null && _movingObject.Velocity.y > 1f && _movingObject == GetMovingObjectByDirection(DirectionDown) && GameSceneManager.instance.isPlayerDead == false) {
                     GetComponent<IDeath>().BulletDeath();
                     if (GetComponent<MagicalProjection>() == null) {
                         playerKiller.ChangeLayer(true);
@@ -1817,8 +1817,8 @@ public class PlayerControllerv1 : MonoBehaviour {
                 if(OnNormalJump != null)
                     OnNormalJump();
 
-                if (_collidersAgainst[0] != null) {
-                    BreakableParent platform = _collidersAgainst[0].gameObject.GetComponentInParent<BreakableParent>();
+                if (_collidersAgainst[DirectionDown] != null) {
+                    BreakableParent platform = _collidersAgainst[DirectionDown].gameObject.GetComponentInParent<BreakableParent>();
                     BreakPlatform(platform, 0.01f);
                 }
 			} else {
@@ -1932,7 +1932,7 @@ public class PlayerControllerv1 : MonoBehaviour {
         OnLedgeClimbUnable(false);
         ChangeState(MotorState.OnLedge);
 
-        BoxCollider col = FacingLeft ? _collidersAgainst[2] as BoxCollider : _collidersAgainst[3] as BoxCollider;
+        BoxCollider col = FacingLeft ? _collidersAgainst[DirectionLeft] as BoxCollider : _collidersAgainst[DirectionRight] as BoxCollider;
         if (col == false) {
             return;
         }
@@ -2020,10 +2020,10 @@ public class PlayerControllerv1 : MonoBehaviour {
 						
 						BreakableParent platform = null;
 						if(FacingLeft) {
-							platform = _collidersAgainst[2].gameObject.GetComponentInParent<BreakableParent>();
+							platform = _collidersAgainst[DirectionLeft].gameObject.GetComponentInParent<BreakableParent>();
 						}
 						else {
-							platform = _collidersAgainst[3].gameObject.GetComponentInParent<BreakableParent>();
+							platform = _collidersAgainst[DirectionRight].gameObject.GetComponentInParent<BreakableParent>();
 						}
 						BreakPlatform(platform, 0.1f);
 						return;
